@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ImageRecover : MonoBehaviour
+{
+    /// <summary>
+    /// Start is empty, so this component does nothing when the scene runs.
+    /// </summary>
+    void Start ()
+    {
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MoreSettingsManager : MonoBehaviour {
+
+    [SerializeField] Toggle showCompletedToggle;
+    [SerializeField] Toggle soundToggle;
+    [SerializeField] Toggle musicToggle;
+
+    [SerializeField] SwitchToggle switchToggle;
+
+    void Awake()
+    {
+        // Values are set before the listeners are added, so loading them fires no handlers.
+        soundToggle.isOn = AudioManager.SoundEnabled;
+        soundToggle.onValueChanged.AddListener(OnSound);
+
+        musicToggle.isOn = AudioManager.MusicEnabled;
+        musicToggle.onValueChanged.AddListener(OnMusic);
+
+        showCompletedToggle.isOn = AppData.HideCompleted;
+
+        switchToggle.OnToggle(showCompletedToggle.isOn);
+
+        showCompletedToggle.onValueChanged.AddListener(OnShowCompleted);
+    }
+
+    void OnShowCompleted(bool value)
+    {
+		AppData.HideCompleted = showCompletedToggle.isOn;
+        AudioManager.PlayClick();        
+        
+        EventManager.SendEvent(value ? EventToken.Settings_ShowCompleted_ON : EventToken.Settings_ShowCompleted_OFF);
+    }
+
+    void OnSound(bool value)
+    {
+        EventManager.SendEvent(value ? EventToken.Settings_Sound_ON : EventToken.Settings_Sound_OFF);
+        AudioManager.SetSoundEnabled(value);
+        AudioManager.PlayClick();        
+    }
+
+    void OnMusic(bool value)
+    {
+        EventManager.SendEvent(value ? EventToken.Settings_Music_ON : EventToken.Settings_Music_OFF);
+        AudioManager.SetMusicEnabled(value);
+        AudioManager.PlayClick();
+    }
+
+    public void Help_HowToPlay()
+    {
+        // When this config flag is on, the help button clears the cache instead of opening the
+        // tutorial.
+        if (GameConfig.Instance.ClearCashInMore)
+        {
+            PairManager._works.Clear();
+            ShowClearCash();
+        }
+        else
+        {
+            EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "tutorial" } });
+            SceneTools.LoadScene(BuildScene.Tutorial,
+                                 animate          : true,
+                                 destroyCurrScene : true,
+                                 delay            : 0f);
+        }
+    }
+
+    public void Help_Support()
+    {
+        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "support" } });
+
+        EZ.CalroRexZendesk.ShowConversation(EZ.CalroRexZendesk.CalroRexZendeskTheme.teal);
+    }
+
+    public void Help_ShareApp()
+    {
+        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "shareApp" } });
+        ShareWrapper.ShareApp("Share", "Jigsaw puzzles are stunning with Poly Art! https://studio.example/app");
+    }
+
+    public void Help_RestorePurchases()
+    {
+        // The analytics event is sent only when a restore is actually attempted.
+        if (InternetConnection.IsAvailable)
+        {            
+            EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "restore" } });
+            MyIAPManager.RestoreTransactions(userRequest: true);
+        }
+        else PolyAlert.ShowAlert(LocalizeKeys.no_internet);
+    }
+
+    public void Help_EULA()
+    {
+        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "terms" } });
+        Application.OpenURL("https://studio.example/terms");
+    }
+
+    public void ClearCash()
+    {
+        if (GameConfig.Instance.ClearCashInMore)
+        {
+            PairManager._works.Clear();
+            ShowClearCash();
+        }
+    }
+
+    public void Help_PrivacyPolicy()
+    {
+        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "privacy" } });
+        Application.OpenURL("https://studio.example/privacy");
+    }
+
+    async void ShowClearCash()
+    {
+        // Each flip raises onValueChanged, so the handlers save settings, send events and play
+        // clicks. The second flip restores the starting values.
+        soundToggle.isOn = !soundToggle.isOn;        
+        musicToggle.isOn = !musicToggle.isOn;        
+        showCompletedToggle.isOn = !showCompletedToggle.isOn;
+
+        // Input stays off while data reloads and the lists refresh, then for one more second.
+        SceneTools.DisableEventSystem();
+        await DataManager.Instance.ClearAllAndLoadNew();                
+        // FindObjectsOfTypeAll includes inactive objects, so hidden lists are refreshed too. They
+        // update one after another.
+        var items = Resources.FindObjectsOfTypeAll(typeof(ModelsScroll)) as ModelsScroll[];
+
+        if (items != null)
+        {
+            foreach (ModelsScroll item in items)
+            {
+                await item.UpdateList();
+            }
+        }
+
+        await Task.Delay(1000);        
+
+        SceneTools.EnableEventSystem();
+
+        soundToggle.isOn = !soundToggle.isOn;        
+        musicToggle.isOn = !musicToggle.isOn;        
+        showCompletedToggle.isOn = !showCompletedToggle.isOn;
+    }
+
+}

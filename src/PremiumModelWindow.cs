@@ -1,0 +1,227 @@
+using System;
+using System.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PremiumModelWindow : MonoBehaviour
+{
+    [SerializeField]
+    private RawImage preview;
+
+    [SerializeField]
+    private Button watchVideoButton;
+
+    [SerializeField]
+    private GameObject simple_state;
+
+    [SerializeField]
+    private GameObject wait_state;
+
+    [SerializeField]
+    private Image animationImage;
+
+    private ModelUI model;
+
+    private bool animating;
+
+    private WorkData _workData;
+
+    private string get_placement => "get_premium_model";
+
+    private void OnShow()
+    {
+        EventManager.ScreenStatistics.SetActiveScreen(EventManager.ScreenStatistics.Screen.premium_picture);
+    }
+
+    public async void Init(WorkData workData, ModelUI model)
+    {
+        WorkData workData2 = workData;
+        // A Unity object destroyed before Init compares false, so a closed window does nothing.
+        if (!this)
+        {
+            return;
+        }
+        _workData = workData2;
+        Texture2D texture = await workData2.LoadTextureAsync();
+        // The window may be closed while the texture loads.
+        if (!this)
+        {
+            return;
+        }
+        _workData.ImageInfo.SetRawImageUV(preview);
+        ModelUI model2 = model;
+        preview.texture = texture;
+        this.model = model2;
+        SetAnimActive(active: false);
+        MyIAPManager.OnSubscribeUpdated += new Action<bool>(PurchaserOnSubscribeUpdated);
+        OnShow();
+        GetComponent<WindowInfo>().OnOpenBack += new Action(OnShow);
+    }
+
+    public void GetPremium()
+    {
+        MyIAPManager.Placement = "library";
+        WindowsManager.Instance.OpenPremiumWindow();
+        // Clearing animating makes a pending WaitReward stop at its next tick.
+        SetAnimActive(active: false);
+    }
+
+    private void OnDestroy()
+    {
+        MyIAPManager.OnSubscribeUpdated -= new Action<bool>(PurchaserOnSubscribeUpdated);
+        // _workData stays null if the window is destroyed before Init assigns it.
+        if (_workData != null)
+        {
+            _workData.UnloadTexture();
+        }
+    }
+
+    private void PurchaserOnSubscribeUpdated(bool isSubscribe)
+    {
+        if (isSubscribe)
+        {
+            WindowsManager.Instance.Close(this);
+        }
+    }
+
+    public void WatchVideo()
+    {
+        if (InternetConnection.IsAvailable)
+        {
+            if (Application.isMobilePlatform)
+            {
+                if (MainManager.Instance.AdsProvider.IsRewardedReady(get_placement))
+                {
+                    MainManager.Instance.AdsProvider.ShowRewardedVideo(get_placement, OnWatch);
+                }
+                else
+                {
+                    MainManager.Instance.AdsProvider.CacheRewarded();
+                    // Mobile waits up to 7 seconds for the requested ad to cache. Elsewhere the
+                    // wait is 1 second.
+                    WaitReward(7);
+                }
+            }
+            else
+            {
+                WaitReward(1);
+            }
+        }
+        else
+        {
+            PolyAlert.ShowAlert(LocalizeKeys.ads_video_not_loaded);
+            SetAnimActive(active: false);
+        }
+    }
+
+    private void SetAnimActive(bool active)
+    {
+        simple_state.SetActive(!active);
+        wait_state.SetActive(active);
+        animating = active;
+        watchVideoButton.interactable = !active;
+    }
+
+    private void OnWatch(bool done)
+    {
+        if (!this)
+        {
+            return;
+        }
+        if (done)
+        {
+            if (model != null)
+            {
+                model.OpenPremium();
+                // The flag is set before LoadLevel so the loaded level can see it.
+                GameManager.RewardedGame = true;
+                model.LoadLevel();
+            }
+        }
+        else
+        {
+            DDebug.Log("closed video");
+            SetAnimActive(active: false);
+        }
+    }
+
+    /// <summary>
+    /// Polls once a second. It stops early if the window is destroyed, the wait is cancelled,
+    /// another window is on top, or the ad becomes ready. Only the ready case and a full timeout
+    /// reach the show-or-alert branch. Other early exits just reset the wait state.
+    /// </summary>
+    private async void WaitReward(int time)
+    {
+        SetAnimActive(active: true);
+        while (time > 0)
+        {
+            time--;
+            await Task.Delay(1000);
+            if (!this)
+            {
+                break;
+            }
+            if (!animating)
+            {
+                break;
+            }
+            // Stops waiting when this window is no longer the top of the stack.
+            if (WindowsManager.Instance.Windows.Peek().indexInStack != GetComponent<WindowInfo>().indexInStack)
+            {
+                break;
+            }
+            if (MainManager.Instance.AdsProvider.IsRewardedReady(get_placement))
+            {
+                time = 0;
+                break;
+            }
+        }
+        if (this)
+        {
+            if (time <= 0)
+            {
+                if (MainManager.Instance.AdsProvider.IsRewardedReady(get_placement))
+                {
+                    MainManager.Instance.AdsProvider.ShowRewardedVideo(get_placement, OnWatch);
+                    return;
+                }
+                PolyAlert.ShowAlert(InternetConnection.IsAvailable ? LocalizeKeys.video_unavail : LocalizeKeys.ads_video_not_loaded);
+                SetAnimActive(active: false);
+            }
+            else if (animating)
+            {
+                SetAnimActive(active: false);
+            }
+        }
+    }
+
+    private void Update()
+    {
+        if (!this || !animating)
+        {
+            return;
+        }
+        // The fill moves 3 units per second, about a third of a second per sweep. At 0 or 1 it is
+        // clamped exactly and fillOrigin flips, so it grows then shrinks from the other side.
+        float num = Time.deltaTime * 3f;
+        float fillAmount = animationImage.fillAmount;
+        if (animationImage.fillOrigin == 0)
+        {
+            if (fillAmount + num > 1f)
+            {
+                animationImage.fillOrigin = 1;
+                num = 1f - fillAmount;
+            }
+            animationImage.fillAmount = fillAmount + num;
+        }
+        else
+        {
+            if (fillAmount - num < 0f)
+            {
+                animationImage.fillOrigin = 0;
+                num = fillAmount;
+            }
+            animationImage.fillAmount = fillAmount - num;
+        }
+    }
+}
