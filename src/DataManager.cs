@@ -362,6 +362,24 @@ public class DataManager : MonoBehaviour
 	private const string SCREENSHOT_EXT = ".asi1";
 	private const string NUMBERS_EXT = ".asn";
 
+	/// <summary>
+	/// The published pictures, newest first; the library tabs leave out completed ones while
+	/// HideCompleted is set.
+	/// </summary>
+	public async Task<ImagesInfo> SampleInfosAsync(ModelsScroll.Types type)
+	{
+		var catalogue = await GetImages(false);
+		var hideCompleted = AppData.HideCompleted && (type == ModelsScroll.Types.New || type == ModelsScroll.Types.Popular);
+		return new ImagesInfo
+		{
+			images = catalogue.Images.Values
+				.Where(image => image.IsPublished && !(hideCompleted && (MainManager.Instance.SavedWorksList.SaveOfImageId(image.Key)?.Completed ?? false)))
+				.OrderByDescending(image => image.ModifyTime).ToList(),
+			popular = catalogue.popular,
+			alternatives = catalogue.alternatives
+		};
+	}
+
 	public ImageInfo GetImageInfo(string imageId)
 	{
 		return m_imagesInfo.Images.ContainsKey(imageId) ? m_imagesInfo.Images[imageId] : null;
@@ -550,7 +568,7 @@ public class DataManager : MonoBehaviour
 		if (m_apiUrlInfo != null)
 			return m_apiUrlInfo;
 
-		m_apiUrlInfo = await m_serverConnector.GetApiUrlInfo(time);
+		m_apiUrlInfo = await m_serverConnector.GetApiUrlInfo();
 		if (m_apiUrlInfo != null)
 		{
             Serializer.SaveToFile(fileName, m_apiUrlInfo);

@@ -170,6 +170,7 @@ public class GameManager : MonoBehaviour
 
 	private void AssetImageInstanceOnOnSymbolEnded(LayerSymbolItem symbolItem) {
 		m_symbolsPanel.SetProgressSymbol(symbolItem, 1);
+		CurrentWorkData.AssetImageInstance.ActivateNextSymbol(symbolItem);
 	}
 
 	private async void AssetImageInstanceOnOnEnded() {
@@ -205,7 +206,7 @@ public class GameManager : MonoBehaviour
 	}
 
 	private async void TryClick(LayerImageItem item, Vector2 clickPosition, bool isForce = false, bool isVibro = true, bool isSave = true) {
-		if((m_currentSelectedSymbol != null && m_currentSelectedSymbol.ItemType == ImageItemType.Image && m_currentSelectedSymbol.Key == item.Key) || isForce) {
+		if((m_currentSelectedSymbol != null && m_currentSelectedSymbol.ItemType == GameEnums.Symboltems.Symbol && m_currentSelectedSymbol.Key == item.Key) || isForce) {
 			if(clickPosition == Vector2.zero) {
 				clickPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			}

@@ -9,6 +9,11 @@ public class ImagesInfo
 {
     private Dictionary<string, ImageInfo> m_images;
 
+    public List<ImageInfo> images = new List<ImageInfo>();
+    // Keys from the catalogue's optional top-level "popular" and "alternatives" lists.
+    public List<string> popular = new List<string>();
+    public List<string> alternatives = new List<string>();
+
     public ImagesInfo()
     {
         m_images = new Dictionary<string, ImageInfo>();

@@ -228,6 +228,7 @@ public class MainManager : MonoBehaviour
         else
         {
             m_hidetime = DateTime.Now;
+            AppData.SecondsInGame = m_secondsInGame;
         }
         OnChangePopupState(isPause);
     }

@@ -50,6 +50,7 @@ public class ModelsScroll : MonoBehaviour
 		m_lastShow = AppData.HideCompleted;
 
 		m_firstModelUi.gameObject.SetActive(false);
+		m_pairManager.InitManager(m_top, m_bottom, m_type);
 
 		DataManager.Instance.OnImagesUpdated += DataManagerOnImagesUpdated;
 	}

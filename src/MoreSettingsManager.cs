@@ -34,19 +34,19 @@ public class MoreSettingsManager : MonoBehaviour {
 		AppData.HideCompleted = showCompletedToggle.isOn;
         AudioManager.PlayClick();        
         
-        EventManager.SendEvent(value ? EventToken.Settings_ShowCompleted_ON : EventToken.Settings_ShowCompleted_OFF);
+        EventManager.SendEvent(value ? EventToken.moreTab_completedPics_on : EventToken.moreTab_completedPics_off);
     }
 
     void OnSound(bool value)
     {
-        EventManager.SendEvent(value ? EventToken.Settings_Sound_ON : EventToken.Settings_Sound_OFF);
+        EventManager.SendEvent(value ? EventToken.moreTab_sounds_on : EventToken.moreTab_sounds_off);
         AudioManager.SetSoundEnabled(value);
         AudioManager.PlayClick();        
     }
 
     void OnMusic(bool value)
     {
-        EventManager.SendEvent(value ? EventToken.Settings_Music_ON : EventToken.Settings_Music_OFF);
+        EventManager.SendEvent(value ? EventToken.moreTab_music_on : EventToken.moreTab_music_off);
         AudioManager.SetMusicEnabled(value);
         AudioManager.PlayClick();
     }
@@ -62,24 +62,23 @@ public class MoreSettingsManager : MonoBehaviour {
         }
         else
         {
-            EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "tutorial" } });
+            EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "tutorial" } });
             SceneTools.LoadScene(BuildScene.Tutorial,
-                                 animate          : true,
-                                 destroyCurrScene : true,
-                                 delay            : 0f);
+                                 animating : true,
+                                 time      : 0f);
         }
     }
 
     public void Help_Support()
     {
-        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "support" } });
+        EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "support" } });
 
         EZ.CalroRexZendesk.ShowConversation(EZ.CalroRexZendesk.CalroRexZendeskTheme.teal);
     }
 
     public void Help_ShareApp()
     {
-        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "shareApp" } });
+        EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "shareApp" } });
         ShareWrapper.ShareApp("Share", "Jigsaw puzzles are stunning with Poly Art! https://studio.example/app");
     }
 
@@ -88,15 +87,15 @@ public class MoreSettingsManager : MonoBehaviour {
         // The analytics event is sent only when a restore is actually attempted.
         if (InternetConnection.IsAvailable)
         {            
-            EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "restore" } });
-            MyIAPManager.RestoreTransactions(userRequest: true);
+            EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "restore" } });
+            MyIAPManager.RestoreTransactions(log: true);
         }
         else PolyAlert.ShowAlert(LocalizeKeys.no_internet);
     }
 
     public void Help_EULA()
     {
-        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "terms" } });
+        EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "terms" } });
         Application.OpenURL("https://studio.example/terms");
     }
 
@@ -111,7 +110,7 @@ public class MoreSettingsManager : MonoBehaviour {
 
     public void Help_PrivacyPolicy()
     {
-        EventManager.SendEvent(EventToken.Settings_Help_Clicked, new Dictionary<string, string> { { "action", "privacy" } });
+        EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "privacy" } });
         Application.OpenURL("https://studio.example/privacy");
     }
 

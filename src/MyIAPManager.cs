@@ -295,6 +295,7 @@ public class MyIAPManager : IStoreListener
 
 	private static void Log(object message)
 	{
+		DDebug.Log(message);
 	}
 
 	private static void RevertPremium()

@@ -39,6 +39,10 @@ public class ServerConnector : MonoBehaviour
                 imageList = new ImagesInfo();
 
                 Dictionary<string, object> json = ret as Dictionary<string, object>;
+                if (json?.GetValueOrDefault("popular") is List<object> popular)
+                    imageList.popular = popular.ConvertAll(key => key.ToString());
+                if (json?.GetValueOrDefault("alternatives") is List<object> alternatives)
+                    imageList.alternatives = alternatives.ConvertAll(key => key.ToString());
                 // Accepts either {"images": {...}} or a bare map of images; entries without "key"
                 // are skipped.
                 if (json != null && json.ContainsKey("images"))

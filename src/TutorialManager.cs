@@ -50,6 +50,17 @@ public class TutorialManager : MonoBehaviour
     public static bool LetsRepeatStop = true;
     public static bool ReadyStart = true;
 
+    private void Awake()
+    {
+        var pieces = new List<SpriteRenderer>();
+        foreach (Transform piece in spriteRenderer.transform)
+            pieces.Add(piece.GetComponent<SpriteRenderer>());
+        modelSpriteRenderers = pieces.ToArray();
+        modelSprites = Array.ConvertAll(modelSpriteRenderers, piece => new FillSprites { unactive = piece.sprite, active = piece.sprite, done = piece.sprite });
+        center = spriteRenderer.bounds.center;
+        centers = Array.ConvertAll(modelSpriteRenderers, piece => (Vector2)piece.bounds.center);
+    }
+
     private async void Start()
     {
         // Speakers start below sortingOrder 100. Later dialogs raise them to 100 so they draw
@@ -495,7 +506,7 @@ public class TutorialManager : MonoBehaviour
         await new WaitForSeconds(fullscreenDialogAnim.GetClip("Dialog hide").length);
         // The callback nj clears this object's children once the menu is loaded. The root, camera
         // and dialog canvas stay alive.
-        await SceneTools.LoadSceneAsync(BuildScene.Menu, true, callback: nj);
+        await SceneTools.LoadSceneAsync(BuildScene.Menu, true, action: nj);
         block.SetActive(true);
         SendEvent(EventToken.tutorial_libraryScreen_displayed);
         fullscreenDialogText.SetText(LocalizeKeys.tutorial_text6);

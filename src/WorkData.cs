@@ -179,6 +179,9 @@ public class WorkData
 
     public void UnloadAssetImage()
     {
+        if (m_assetImageInstance) UnityEngine.Object.Destroy(m_assetImageInstance.gameObject);
+        if (m_assetImagePrefab) UnityEngine.Object.Destroy(m_assetImagePrefab.gameObject);
+        m_assetImageInstance = m_assetImagePrefab = null;
     }
 
     private const int MAX_PRELOADING_COUNT = 10;

@@ -1,0 +1,5 @@
+public enum AccessStatus
+{
+    Free,
+    Premium
+}

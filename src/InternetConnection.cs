@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class InternetConnection
+{
+    public static bool IsAvailable => Application.internetReachability != NetworkReachability.NotReachable;
+}

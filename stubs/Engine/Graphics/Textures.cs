@@ -1,0 +1,213 @@
+// Part of the engine stand-in (a stand-in, not the engine): Texture, Texture2D and RenderTexture as byte
+// buffers (nothing is drawn into them), Unity's raw-data size rules per TextureFormat, and PNG encoding.
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace UnityEngine
+{
+	public class UnityException : Exception
+	{
+		public UnityException() { }
+		public UnityException(string message) : base(message) { }
+		public UnityException(string message, Exception inner) : base(message, inner) { }
+	}
+
+	public enum TextureFormat
+	{
+		Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14,
+		RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
+		ETC_RGB4 = 34, EAC_R = 41, EAC_RG = 43, ETC2_RGB = 45, ETC2_RGBA1 = 46, ETC2_RGBA8 = 47, RG16 = 62, R8 = 63
+	}
+	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, R8 = 16, RGB565 = 4, ARGB4444 = 5, DefaultHDR = 9 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+
+	public class Texture : Object
+	{
+		protected int m_Width, m_Height;
+		public virtual int width { get => m_Width; set => m_Width = value; }
+		public virtual int height { get => m_Height; set => m_Height = value; }
+		public TextureWrapMode wrapMode;
+		public FilterMode filterMode = FilterMode.Bilinear;
+		public int anisoLevel = 1;
+		public float mipMapBias;
+		internal byte[] m_Data;
+	}
+
+	public class Texture2D : Texture
+	{
+		public TextureFormat format { get; private set; }
+		public int mipmapCount { get; private set; }
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+		{
+			m_Width = width; m_Height = height; format = textureFormat;
+			mipmapCount = mipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
+			m_Data = new byte[RawSize()];
+		}
+
+		/// <summary>Bytes per pixel, or for 4x4 block formats the negative bytes per block.</summary>
+		static int Bpp(TextureFormat f)
+		{
+			switch (f)
+			{
+				case TextureFormat.Alpha8: case TextureFormat.R8: return 1;
+				case TextureFormat.ARGB4444: case TextureFormat.RGB565: case TextureFormat.R16: case TextureFormat.RGBA4444: case TextureFormat.RHalf: case TextureFormat.RG16: return 2;
+				case TextureFormat.RGB24: return 3;
+				case TextureFormat.RGBA32: case TextureFormat.ARGB32: case TextureFormat.BGRA32: case TextureFormat.RGHalf: case TextureFormat.RFloat: return 4;
+				case TextureFormat.RGBAHalf: case TextureFormat.RGFloat: return 8;
+				case TextureFormat.RGBAFloat: return 16;
+				case TextureFormat.DXT5: case TextureFormat.ETC2_RGBA8: case TextureFormat.EAC_RG: return -16;
+				default: return -8; // DXT1, ETC_RGB4, ETC2_RGB, ETC2_RGBA1, EAC_R: 4 bits a pixel
+			}
+		}
+
+		int RawSize()
+		{
+			int b = Bpp(format), size = 0;
+			for (int i = 0; i < mipmapCount; i++)
+			{
+				int w = Math.Max(1, m_Width >> i), h = Math.Max(1, m_Height >> i);
+				size += b > 0 ? w * h * b : ((w + 3) / 4) * ((h + 3) / 4) * -b;
+			}
+			return size;
+		}
+
+		public byte[] GetRawTextureData() { return (byte[])m_Data.Clone(); }
+
+		public void LoadRawTextureData(byte[] data)
+		{
+			if (data == null || data.Length < m_Data.Length) throw new UnityException("LoadRawTextureData: not enough data provided (will result in overread).");
+			Buffer.BlockCopy(data, 0, m_Data, 0, m_Data.Length);
+		}
+
+		public void Apply() { }
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
+
+		/// <summary>Copies pixels from RenderTexture.active (the screen, which is blank here, when none) into this texture.</summary>
+		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+		{
+			int b = Bpp(format);
+			if (b != 3 && b != 4 && format != TextureFormat.Alpha8 && format != TextureFormat.R8) { Debug.LogError("Unsupported texture format - needs to be ARGB32, RGBA32, RGB24, Alpha8 or one of float formats"); return; }
+			var rt = RenderTexture.active;
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++)
+				{
+					int sx = (int)source.x + x, sy = (int)source.y + y, dx = destX + x, dy = destY + y;
+					if (dx < 0 || dy < 0 || dx >= m_Width || dy >= m_Height) continue;
+					Color32 c = rt != null && sx >= 0 && sy >= 0 && sx < rt.width && sy < rt.height ? rt.Pixel(sx, sy) : new Color32(0, 0, 0, 255);
+					SetPixel32(dx, dy, c);
+				}
+		}
+
+		void SetPixel32(int x, int y, Color32 c)
+		{
+			int b = Bpp(format), i = (y * m_Width + x) * b;
+			switch (format)
+			{
+				case TextureFormat.RGB24: m_Data[i] = c.r; m_Data[i + 1] = c.g; m_Data[i + 2] = c.b; break;
+				case TextureFormat.RGBA32: m_Data[i] = c.r; m_Data[i + 1] = c.g; m_Data[i + 2] = c.b; m_Data[i + 3] = c.a; break;
+				case TextureFormat.ARGB32: m_Data[i] = c.a; m_Data[i + 1] = c.r; m_Data[i + 2] = c.g; m_Data[i + 3] = c.b; break;
+				case TextureFormat.BGRA32: m_Data[i] = c.b; m_Data[i + 1] = c.g; m_Data[i + 2] = c.r; m_Data[i + 3] = c.a; break;
+				case TextureFormat.Alpha8: m_Data[i] = c.a; break;
+				case TextureFormat.R8: m_Data[i] = c.r; break;
+			}
+		}
+
+		Color32 GetPixel32(int x, int y)
+		{
+			int i = (y * m_Width + x) * Bpp(format);
+			switch (format)
+			{
+				case TextureFormat.RGB24: return new Color32(m_Data[i], m_Data[i + 1], m_Data[i + 2], 255);
+				case TextureFormat.RGBA32: return new Color32(m_Data[i], m_Data[i + 1], m_Data[i + 2], m_Data[i + 3]);
+				case TextureFormat.ARGB32: return new Color32(m_Data[i + 1], m_Data[i + 2], m_Data[i + 3], m_Data[i]);
+				case TextureFormat.BGRA32: return new Color32(m_Data[i + 2], m_Data[i + 1], m_Data[i], m_Data[i + 3]);
+				case TextureFormat.Alpha8: return new Color32(255, 255, 255, m_Data[i]);
+				default: return new Color32(m_Data[i], m_Data[i], m_Data[i], 255);
+			}
+		}
+
+		/// <summary>A real PNG (RGBA, 8 bits) of the top mip level; null for block-compressed formats, as Unity refuses them.</summary>
+		public byte[] EncodeToPNG()
+		{
+			int b = Bpp(format);
+			if (b != 3 && b != 4 && b != 1) { Debug.LogError("Unable to encode texture in format " + format); return null; }
+			var raw = new byte[m_Height * (m_Width * 4 + 1)];
+			for (int y = 0; y < m_Height; y++)
+				for (int x = 0; x < m_Width; x++)
+				{
+					var c = GetPixel32(x, m_Height - 1 - y); // PNG rows run top-down, texture rows bottom-up
+					int o = y * (m_Width * 4 + 1) + 1 + x * 4;
+					raw[o] = c.r; raw[o + 1] = c.g; raw[o + 2] = c.b; raw[o + 3] = c.a;
+				}
+			var z = new MemoryStream();
+			using (var zs = new ZLibStream(z, CompressionLevel.Fastest, true)) zs.Write(raw, 0, raw.Length);
+			var png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			var ihdr = new byte[13];
+			BE(ihdr, 0, m_Width); BE(ihdr, 4, m_Height); ihdr[8] = 8; ihdr[9] = 6;
+			Chunk(png, "IHDR", ihdr); Chunk(png, "IDAT", z.ToArray()); Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		/// <summary>No JPEG encoder in the stand-in: hands back the PNG encoding (a valid image, PNG bytes).</summary>
+		public byte[] EncodeToJPG(int quality = 75) { return EncodeToPNG(); }
+
+		static void BE(byte[] a, int o, int v) { a[o] = (byte)(v >> 24); a[o + 1] = (byte)(v >> 16); a[o + 2] = (byte)(v >> 8); a[o + 3] = (byte)v; }
+
+		static void Chunk(Stream s, string type, byte[] data)
+		{
+			var head = new byte[8]; BE(head, 0, data.Length);
+			for (int i = 0; i < 4; i++) head[4 + i] = (byte)type[i];
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < 8 + data.Length; i++)
+			{
+				crc ^= i < 8 ? head[i] : data[i - 8];
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			var tail = new byte[4]; BE(tail, 0, (int)~crc);
+			s.Write(head); s.Write(data); s.Write(tail);
+		}
+	}
+
+	public static class ImageConversion
+	{
+		public static byte[] EncodeToPNG(this Texture2D tex) { return tex.EncodeToPNG(); }
+		public static byte[] EncodeToJPG(this Texture2D tex, int quality = 75) { return tex.EncodeToJPG(quality); }
+	}
+
+	/// <summary>A render target: an RGBA byte buffer that nothing renders into (it stays clear).</summary>
+	public class RenderTexture : Texture
+	{
+		public static RenderTexture active;
+		public int depth;
+		public RenderTextureFormat format;
+		public int antiAliasing = 1;
+		public bool useMipMap, autoGenerateMips = true;
+
+		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { m_Width = width; m_Height = height; this.depth = depth; this.format = format; }
+
+		internal Color32 Pixel(int x, int y)
+		{
+			if (m_Data == null) return new Color32(0, 0, 0, 0);
+			int i = (y * m_Width + x) * 4;
+			return new Color32(m_Data[i], m_Data[i + 1], m_Data[i + 2], m_Data[i + 3]);
+		}
+
+		public bool Create() { return true; }
+		public bool IsCreated() { return true; }
+		public void Release() { m_Data = null; }
+		public void DiscardContents() { }
+
+		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
+		{
+			return new RenderTexture(width, height, depthBuffer, format);
+		}
+		public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
+	}
+}
