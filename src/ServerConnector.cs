@@ -193,7 +193,7 @@ public class ServerConnector : MonoBehaviour
     private async Task<WWW> ChooseHostAndRequestForWWW(string targetFile, float time = -1, Predicate<WWW> predicate = null)
     {
         // A negative time asks only the configured host; any other value also tries the fallback
-        // hosts, fetched with a 7 second limit.
+        // hosts, whose list is asked of the configured host alone.
         var servers = (await GetServerList(time < 0)).ToArray();
         for (var i = 0; i < servers.Length; i++)
         {

@@ -42,7 +42,7 @@ namespace Host
             var tabs = TabRow(tabBar, ("Library", "Library"), ("MyWorks", "My Works"), ("More", "More"));
 
             Add<PageTabToggle>(menu, ("fatherOfPages", pages.transform), ("tabSystem", tabs));
-            Add<TabRepeatScrollToTop>(menu, ("_scrolls1", new[] { newList, popularList }), ("_scrolls2", new[] { myWorksList, progressList }),
+            Add<TabRepeatScrollToTop>(menu, ("_scrolls1", new[] { newList }), ("_scrolls2", new[] { myWorksList }),
                 ("_tabToggles", new[] { libraryTabs, worksTabs }), ("_tabTogglesMain", tabs));
         }
 

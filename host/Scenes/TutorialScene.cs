@@ -20,8 +20,12 @@ namespace Host
         const int Pieces = 7;
         const int PieceSize = 600;
 
+        // The sprites' default material, as the editor gives every sprite renderer.
+        static Material SpriteMaterial;
+
         public static void Build()
         {
+            SpriteMaterial = NewMaterial("Sprites-Default");
             var root = Obj("Tutorial");
             var manager = root.AddComponent<TutorialManager>();
 
@@ -35,10 +39,10 @@ namespace Host
             model.transform.position = new Vector3(0, 1, 0);
             model.transform.localScale = Vector3.one * 0.01f;
             var picture = NewSprite("Picture", PieceSize, PieceSize, 1);
-            var whole = Add<SpriteRenderer>(model, ("sprite", picture), ("enabled", false));
+            var whole = Add<SpriteRenderer>(model, ("sprite", picture), ("sharedMaterial", SpriteMaterial), ("enabled", false));
             for (var i = 0; i < Pieces; i++)
             {
-                Add<SpriteRenderer>(Obj("Piece" + i, model), ("sprite", NewSprite("Piece " + i, PieceSize, PieceSize, 1)));
+                Add<SpriteRenderer>(Obj("Piece" + i, model), ("sprite", NewSprite("Piece " + i, PieceSize, PieceSize, 1)), ("sharedMaterial", SpriteMaterial));
             }
 
             var canvasGo = UI("Canvas", root.transform, 1080, 1920);
@@ -129,13 +133,12 @@ namespace Host
         static TutorialUIpolygons Polygon(int index, Transform parent, float x, bool draggable)
         {
             var go = UI("Polygon" + index, parent, 200, 200, x, 0);
-            go.transform.localScale = Vector3.one * 0.5f;
             var sprite = NewSprite("Polygon " + index, PieceSize, PieceSize, 1);
             var fill = Obj("Fill", go);
             fill.transform.localPosition = new Vector3(0, 0, 0.2f);
-            var fillRenderer = Add<SpriteRenderer>(fill, ("sprite", sprite));
+            var fillRenderer = Add<SpriteRenderer>(fill, ("sprite", sprite), ("sharedMaterial", SpriteMaterial));
             var outline = Obj("Outline", fill);
-            var outlineRenderer = Add<SpriteRenderer>(outline, ("sprite", sprite), ("enabled", false));
+            var outlineRenderer = Add<SpriteRenderer>(outline, ("sprite", sprite), ("sharedMaterial", SpriteMaterial), ("enabled", false));
             var polygon = Add<TutorialUIpolygons>(go, ("fill", fillRenderer), ("outline", outlineRenderer), ("scale", 1f));
             if (draggable) Add<TutorialDragAndDrop>(go, ("index", index));
             return polygon;

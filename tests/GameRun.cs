@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Host;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// One run of the game as the host starts it: a fresh stand-in world, its own data folder,
+    /// the game's statics put back, and (online) the content server replacement on a free port.
+    /// </summary>
+    public sealed class GameRun : IDisposable
+    {
+        public static readonly string Content = Path.Combine(AppContext.BaseDirectory, "content");
+        public readonly string Data;
+        readonly ContentServer.Server m_server;
+        public string Printed => m_log.ToString();
+        readonly System.Text.StringBuilder m_log = new System.Text.StringBuilder();
+
+        public GameRun(bool online = true, string data = null, string scene = "Splash", string root = null)
+        {
+            Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Data);
+            Environment.SetEnvironmentVariable("STANDIN_DATA", Data);
+            if (online)
+            {
+                m_server = new ContentServer.Server();
+                var port = m_server.Start(0, root ?? Content);
+                Environment.SetEnvironmentVariable("STANDIN_HOSTS", $"api.studio.example=127.0.0.1:{port},tracker.example=127.0.0.1:{port}");
+            }
+            else Environment.SetEnvironmentVariable("STANDIN_HOSTS", null);
+            Player.Reset();
+            ResetGameStatics();
+            Application.logMessageReceived += (text, trace, type) => { lock (m_log) m_log.AppendLine(text); };
+            Program.Setup();
+            SceneManager.LoadScene(scene);
+            if (scene == "Splash") Until(() => Find("/Menu") != null && MainManagerStarted, 30);
+            else Player.Frame();
+        }
+
+        public static bool MainManagerStarted => (bool)Field(MainManager.Instance, "m_IsInited");
+
+        /// <summary>Every static of the game's own assembly back to its initial value.</summary>
+        static void ResetGameStatics()
+        {
+            foreach (var type in typeof(MainManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            {
+                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                type.TypeInitializer?.Invoke(null, null);
+            }
+        }
+
+        public string Do(string command) => Commands.Run(command);
+
+        /// <summary>Runs the command, then frames until the condition holds.</summary>
+        public void Do(string command, Func<bool> until, float seconds = 10)
+        {
+            Do(command);
+            Until(until, seconds);
+        }
+
+        public static void Until(Func<bool> condition, float seconds = 10) =>
+            Assert.True(Player.RunUntil(condition, seconds), "timed out");
+
+        public static void Wait(float seconds) => Player.RunFor(seconds);
+
+        public static GameObject Find(string path) => Player.Find(path);
+
+        public static T Find<T>(string path) where T : Component => Player.Find(path)?.GetComponent<T>();
+
+        public static object Field(object target, string name) => SceneKit.Get(target, name);
+
+        public void Dispose()
+        {
+            Player.Reset();
+            m_server?.Stop();
+            Environment.SetEnvironmentVariable("STANDIN_HOSTS", null);
+            try { Directory.Delete(Data, true); } catch (IOException) { }
+        }
+    }
+}
