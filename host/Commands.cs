@@ -19,7 +19,7 @@ namespace Host
     {
         public const string Usage = "commands: click <path> [x y] | hold <path> <s> | drag <path> <x1> <y1> <x2> <y2> | pinch <f> | pan <dx> <dy> | key escape | focus <true|false> | url [param] | message <path> <method> [arg] | menu <path> <item> | gui <label> [text] | wait <s> | show [path] | quit";
 
-        public static bool QuitRequested { get; private set; }
+        public static bool QuitRequested { get; set; }
 
         public static string Run(string line)
         {
@@ -77,7 +77,6 @@ namespace Host
             if (any) words.Add(sb.ToString());
             return words;
         }
-
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 

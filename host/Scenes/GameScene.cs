@@ -47,8 +47,7 @@ namespace Host
             var canvasGo = UI("Game", null, 1080, 1920);
             canvasGo.layer = 5;
             canvasGo.transform.localScale = Vector3.one * CanvasScale;
-            Add<Canvas>(canvasGo);
-            Add<CanvasScaler>(canvasGo);
+            Add<Canvas>(canvasGo, ("renderMode", RenderMode.ScreenSpaceCamera), ("worldCamera", camera));
             var canvasRect = (RectTransform)canvasGo.transform;
 
             // The tap surface behind the UI: a tap with its screen position colours the picture.
@@ -57,7 +56,6 @@ namespace Host
             Wiring.AddPersistent(Add<Button>(tap).onClick, gameManager, "CheckClickItem");
 
             var content = UI("Content", canvasGo.transform, 1080, 1920);
-            Add<VerticalLayoutGroup>(content);
             var center = UI("Center", content.transform, 1080, 1220, 0, 150);
 
             // Top bar: back, share and the test build's bug reporter.
@@ -66,7 +64,7 @@ namespace Host
             Button("Back", top.transform, gameManager, "BackToMenu", 150, 150, -440, 0);
             Button("Share", top.transform, gameManager, "Share", 150, 150, 440, 0);
             var jira = UI("Jira", top.transform, 150, 150, 280, 0);
-            var icon = UI("hold", jira.transform, 150, 150);
+            var icon = UI("Icon", jira.transform, 150, 150);
             Add<Image>(icon);
             var jiraImage = Add<SendJiraImage>(jira, ("m_photographer", photographer), ("m_icon", icon));
             var trigger = Add<EventTrigger>(icon);
@@ -80,13 +78,11 @@ namespace Host
             var symbols = UI("Symbols", bottom.transform, 1080, 432, 0, 34);
             var scroll = Add<ScrollRect>(symbols, ("horizontal", true), ("vertical", false));
             var pages = UI("Pages", symbols.transform, 1080, 432);
-            Add<HorizontalLayoutGroup>(pages);
             scroll.content = (RectTransform)pages.transform;
             var snap = Add<HorizontalScrollSnap>(symbols);
             Set(snap, "_scroll_rect", scroll);
             var fitter = Add<ContentSizeFitter>(pages, ("enabled", false));
             var points = UI("Points", bottom.transform, 1080, 40, 0, -220);
-            Add<HorizontalLayoutGroup>(points);
 
             var panel = Add<UISymbolsPanel>(symbols,
                 ("m_canvasRectTransform", canvasRect),
@@ -115,8 +111,7 @@ namespace Host
 
             RuntimeImageSaverObjects(canvasGo.transform);
 
-            var events = Obj("EventSystem");
-            Add<EventSystem>(events);
+            Add<EventSystem>(Obj("EventSystem"));
         }
 
         // Renders the picture to an off-screen texture on demand (a debug capture; nothing calls it).

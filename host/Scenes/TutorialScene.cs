@@ -48,8 +48,7 @@ namespace Host
             var canvasGo = UI("Canvas", root.transform, 1080, 1920);
             canvasGo.layer = 5;
             canvasGo.transform.localScale = Vector3.one * 0.01f;
-            Add<Canvas>(canvasGo);
-            Add<CanvasScaler>(canvasGo);
+            Add<Canvas>(canvasGo, ("renderMode", RenderMode.ScreenSpaceCamera), ("worldCamera", castCamera));
             var canvas = canvasGo.transform;
 
             var bounds = UI("Bounds", canvas, 1080, 1200, 0, 100);
@@ -73,9 +72,9 @@ namespace Host
             }
 
             // The finger that shows how to drag piece 2 onto the picture.
-            var fingerFrom = UI("FingerFrom", canvas, 0, 0, 0, -600);
+            var fingerFrom = UI("FingerFrom", canvas, 0, 0, 300, -600);
             var fingerTo = UI("FingerTo", canvas, 0, 0, 0, 100);
-            var finger = UI("Finger", canvas, 0, 0, 0, -600);
+            var finger = UI("Finger", canvas, 0, 0, 300, -600);
             var fingerImage = Add<Image>(UI("Image", finger.transform, 150, 150));
             finger.SetActive(false);
 
@@ -88,7 +87,7 @@ namespace Host
             var speakersGo = UI("Speakers", null, 1080, 1920);
             speakersGo.layer = 5;
             speakersGo.transform.localScale = Vector3.one * 0.01f;
-            var speakers = Add<Canvas>(speakersGo);
+            var speakers = Add<Canvas>(speakersGo, ("renderMode", RenderMode.ScreenSpaceCamera), ("worldCamera", castCamera));
             var fullscreen = UI("Fullscreen", speakersGo.transform, 1080, 1920);
             var dialog = UI("Dialog", fullscreen.transform, 900, 700);
             var dialogAnim = Anim(dialog, ("Dialog show", 0.5f), ("Dialog hide", 0.5f));
