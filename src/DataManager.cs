@@ -564,7 +564,7 @@ public class DataManager : MonoBehaviour
 
 		string fileName = AppPathsConfig.DownloadsPath + AppPathsConfig.ApiUrlInfoFile;
 
-		m_apiUrlInfo = await CheckDownloadedFileAsync<ApiUrlInfo>(fileName);
+		m_apiUrlInfo = await CheckDownloadedFileAsync<ApiUrlInfo>(AppPathsConfig.ApiUrlInfoFile);
 		if (m_apiUrlInfo != null)
 			return m_apiUrlInfo;
 

@@ -46,6 +46,7 @@ public class RuntimeImageSaver : MonoBehaviour
         renderCamera.enabled = false;
         _parent.gameObject.SetActive(false);
         tutorialImage.SetActive(false);
+        InitRect();
     }
 
     private void InitRect()

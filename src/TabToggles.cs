@@ -26,6 +26,17 @@ public class TabToggles : MonoBehaviour
         }
     }
 
+    // Shows the current tab's content (the toggles' wiring) once the tabs' contents have started.
+    private void Start()
+    {
+        m_changing = true;
+        for (var i = 0; i < m_toggles.Length; i++)
+        {
+            m_toggles[i].onValueChanged.Invoke(i == Current);
+        }
+        m_changing = false;
+    }
+
     public void Awake_SetCurrent(int index)
     {
         m_changing = true;

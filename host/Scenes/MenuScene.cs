@@ -42,7 +42,7 @@ namespace Host
             var tabs = TabRow(tabBar, ("Library", "Library"), ("MyWorks", "My Works"), ("More", "More"));
 
             Add<PageTabToggle>(menu, ("fatherOfPages", pages.transform), ("tabSystem", tabs));
-            Add<TabRepeatScrollToTop>(menu, ("_scrolls1", new[] { newList }), ("_scrolls2", new[] { myWorksList }),
+            Add<TabRepeatScrollToTop>(menu, ("_scrolls1", new[] { newList, popularList }), ("_scrolls2", new[] { myWorksList, progressList }),
                 ("_tabToggles", new[] { libraryTabs, worksTabs }), ("_tabTogglesMain", tabs));
         }
 
@@ -75,9 +75,10 @@ namespace Host
         {
             var row = Obj("Tabs", page);
             Size(row, 1080, 120, 0, 750);
+            // Both lists wake and fill with the scene; the row's TabToggles, added after them, hides the other at its start.
+            var a = List(page, first.name, first.type, pair);
+            var b = List(page, second.name, second.type, pair);
             var tabs = TabRow(row, (first.name, first.label), (second.name, second.label));
-            var a = List(page, first.name, first.type, pair, true);
-            var b = List(page, second.name, second.type, pair, false);
             Wiring.AddPersistent(row.transform.GetChild(0).GetComponent<Toggle>().onValueChanged, a.gameObject, "SetActive");
             Wiring.AddPersistent(row.transform.GetChild(1).GetComponent<Toggle>().onValueChanged, b.gameObject, "SetActive");
             return (tabs, a, b);
@@ -87,16 +88,18 @@ namespace Host
         /// One list: the scroll view (viewport with the mask, content with the PairManager), the
         /// top and bottom markers at the viewport's edges, and the first tile ModelsScroll hides.
         /// </summary>
-        static ModelsScroll List(GameObject page, string name, ModelsScroll.Types type, PairUI pair, bool active)
+        static ModelsScroll List(GameObject page, string name, ModelsScroll.Types type, PairUI pair)
         {
-            var list = Obj(name, page, active);
+            var list = Obj(name, page);
             Size(list, 1080, 1500, 0, -60);
+            // The viewport and the content hang from the list's top edge (pivot at the top), as the rows hang from the content's.
             var viewport = Obj("Viewport", list);
-            Size(viewport, 1080, 1500);
+            Size(viewport, 1080, 1500, 0, 750).pivot = new Vector2(0.5f, 1);
             Add<Image>(viewport);
             Add<MyUIMask>(viewport);
             var content = Obj("Content", viewport);
-            var contentRect = Size(content, 1080, 0, 0, 750);
+            var contentRect = Size(content, 1080, 0);
+            contentRect.pivot = new Vector2(0.5f, 1);
             var grid = Add<VerticalLayoutGroup>(content, ("spacing", 20f));
             var manager = Add<PairManager>(content, ("_prefabPair", pair), ("grid", grid));
             var scroll = Add<ScrollRect>(list, ("content", contentRect));

@@ -10,7 +10,11 @@ namespace Host
     {
         public static void Build()
         {
-            Add<EventSystem>(Obj("EventSystem"));
+            var events = Obj("EventSystem");
+            Add<EventSystem>(events);
+            // What MainManager.Awake does for the game's scenes: the persistent services, initialized once.
+            Resources.Load<GameConfig>("GameConfig").Init();
+            Add<SceneTools>(events).Init();
             var canvas = Obj("TestIAP");
             Size(canvas, 1080, 1920);
             Add<Canvas>(canvas);

@@ -91,13 +91,13 @@ namespace Host
             var fullscreen = UI("Fullscreen", speakersGo.transform, 1080, 1920);
             var dialog = UI("Dialog", fullscreen.transform, 900, 700);
             var dialogAnim = Anim(dialog, ("Dialog show", 0.5f), ("Dialog hide", 0.5f));
-            var dialogText = Text("Text", dialog.transform, 800, 400, 0, 100);
+            var dialogText = Text("Text", dialog.transform, 800, 400, 0, 100, LocalizeKeys.tutorial_text1);
             var next = Button("Continue", dialog.transform, manager, "CloseDialog", 500, 150, 0, -250);
-            var buttonText = Text("Text", next.transform, 500, 150, 0, 0);
+            var buttonText = Text("Text", next.transform, 500, 150, 0, 0, LocalizeKeys.button_continue);
             var topGo = UI("Top", speakersGo.transform, 1080, 300, 0, 700);
             var topDialog = UI("Dialog", topGo.transform, 1000, 250);
             var topAnim = Anim(topDialog, ("Dialog Top show", 0.5f), ("Dialog Top hide", 0.5f), ("Dialog Top next", 0.5f));
-            var topText = Text("Text", topDialog.transform, 900, 200, 0, 0);
+            var topText = Text("Text", topDialog.transform, 900, 200, 0, 0, LocalizeKeys.tutorial_text2);
             var topView = Add<TopDialogView>(topDialog, ("key", LocalizeKeys.tutorial_text2), ("m_text", topText));
 
             manager.spriteRenderer = whole;
@@ -168,11 +168,11 @@ namespace Host
                 ("centerPoint", centerPoint));
         }
 
-        static LanguagedText Text(string name, Transform parent, float width, float height, float x, float y)
+        static LanguagedText Text(string name, Transform parent, float width, float height, float x, float y, LocalizeKeys key)
         {
             var go = UI(name, parent, width, height, x, y);
             Add<Text>(go);
-            return Add<LanguagedText>(go);
+            return Add<LanguagedText>(go, ("m_key", key));
         }
     }
 }

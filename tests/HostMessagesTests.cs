@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Host;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class HostMessagesTests
+    {
+        const string Tiles = "/Menu/Pages/Library/New/Viewport/Content/Pair(Clone)";
+
+        static string CopyContent()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "t9-content-" + Guid.NewGuid().ToString("N"));
+            foreach (var f in Directory.GetFiles(GameRun.Content, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(root, Path.GetRelativePath(GameRun.Content, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            return root;
+        }
+
+        static bool Shown(string text) { lock (Device.Shown) return Device.Shown.Any(s => s.Contains(text)); }
+
+        static void OpenGame(GameRun run) =>
+            run.Do($"click {Tiles}[1]/Left", () => GameRun.Find("/Game") != null && SceneTools.EventSystemActive && !SceneTools.SceneNowLoading, 15);
+
+
+        [Fact]
+        public void FocusAwayOverTenSecondsFetchesImagesAgainAndPauseReachesTheTutorial()
+        {
+            var root = CopyContent();
+            using var run = new GameRun(root: root);
+            File.WriteAllText(Path.Combine(root, "versions"), "{\"versions\": {\"images\": 2, \"localization\": 1}}");
+            run.Do("focus false");
+            run.Do("focus true");
+            GameRun.Wait(1);
+            Assert.Equal(1, AppData.VersionImages);
+            run.Do("focus false");
+            SceneKit.Set(MainManager.Instance, "m_hidetime", DateTime.Now.AddSeconds(-11));
+            run.Do("focus true", () => AppData.VersionImages == 2);
+
+            run.Do("click /Menu/Tabs/More");
+            Assert.True(Player.RunUntil(() => GameRun.Find("/Menu/Pages/More").activeInHierarchy, 5), run.Printed + string.Join("\n", Device.Shown));
+            run.Do("click /Menu/Pages/More/HowToPlay", () => run.Printed.Contains("tutorial_screenWelcome_displayed"), 15);
+            GameRun.Wait(0.1f);
+            run.Do("focus false");
+            Assert.Contains("tutorial_screenWelcome_action action=appInBackground", run.Printed);
+        }
+
+        [Fact]
+        public void NativeMessagesAreHandledAfterStartUp()
+        {
+            using var run = new GameRun(online: false, scene: "Initializing");
+            run.Do("url byIcon");
+            GameRun.Until(() => run.Printed.Contains("source=icon"), 20);
+            var printed = run.Printed;
+            Assert.True(printed.IndexOf("End Main manager starting") < printed.IndexOf("OnOpenWithUrl = byIcon"));
+            run.Do("url byLocal", () => run.Printed.Contains("source=local_push"));
+            run.Do("url", () => run.Printed.Contains("Event push_opened"));
+            GameRun.Until(() => run.Printed.Contains("source=push"));
+            run.Do("message /MainManager OnLowMemoryMessage low");
+            run.Do("message /AndroidLogger Log hello");
+            Assert.Contains("OnLowMemoryMessageReceived: low", run.Printed);
+            Assert.Contains("Android: hello", run.Printed);
+        }
+
+        [Fact]
+        public void BackKeyClosesTheTopWindowOrRunsTheSceneHandler()
+        {
+            using var run = new GameRun();
+            var container = GameRun.Find("/Windows/Container").transform;
+            run.Do("message /Windows SetEscapeWindow Details");
+            SceneTools.DisableEventSystem();
+            run.Do("key escape", () => !HostInput.Pending);
+            GameRun.Wait(0.2f);
+            Assert.Equal(0, container.childCount);
+            SceneTools.EnableEventSystem();
+            run.Do("key escape", () => container.childCount == 1);
+            run.Do("key escape", () => container.childCount == 0);
+
+            OpenGame(run);
+            run.Do("key escape", () => GameRun.Find("/Menu") != null && !SceneTools.SceneNowLoading, 15);
+        }
+
+        [Fact]
+        public void BugReporterPostsIssueAttachmentAndNote()
+        {
+            var root = CopyContent();
+            using var run = new GameRun(root: root);
+            OpenGame(run);
+            var reporter = GameRun.Find("/Game/Top/Jira").GetComponent<SendJiraImage>();
+            run.Do("hold /Game/Top/Jira/Icon 1", () => !HostInput.Pending);
+            Assert.False((bool)GameRun.Field(reporter, "m_waitingComment"));
+            run.Do("hold /Game/Top/Jira/Icon 1.6", () => !HostInput.Pending);
+            HostInput.Gui("Send", "a\"b\\c");
+            GameRun.Until(() => Shown("Issue created success"));
+            var issue = Path.Combine(root, "tracker", "BUG-1");
+            Assert.Contains("ImageId: free2", File.ReadAllText(Path.Combine(issue, "issue.json")));
+            Assert.True(new FileInfo(Path.Combine(issue, "contentBug_free2.png")).Length > 0);
+            var comment = JsonDocument.Parse(File.ReadAllText(Path.Combine(issue, "comment-1.json"))).RootElement;
+            Assert.Equal("a\"b\\c", comment.GetProperty("body").GetProperty("content")[0].GetProperty("content")[0].GetProperty("text").GetString());
+        }
+
+        [Fact]
+        public void BugReporterShowsTheTrackersErrorAnswers()
+        {
+            using var run = new GameRun();
+            OpenGame(run);
+            var listener = new HttpListener();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            int code = 0;
+            _ = Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var c = await listener.GetContextAsync();
+                    var create = c.Request.Url.AbsolutePath.EndsWith("/issue");
+                    c.Response.StatusCode = create && code > 403 ? 201 : code;
+                    var body = System.Text.Encoding.UTF8.GetBytes("{\"key\":\"BUG-9\"}");
+                    c.Response.OutputStream.Write(body);
+                    c.Response.Close();
+                }
+            });
+            Environment.SetEnvironmentVariable("STANDIN_HOSTS", $"tracker.example=127.0.0.1:{port}");
+            try
+            {
+                foreach (var (status, dialog) in new[] { (401, "authentication credentials"), (403, "not permitted"), (404, "issue is not found"), (413, "maximum attachment size") })
+                {
+                    code = status;
+                    run.Do("hold /Game/Top/Jira/Icon 1.6", () => !HostInput.Pending);
+                    run.Do("gui Send x");
+                    GameRun.Until(() => Shown(dialog));
+                }
+            }
+            finally { listener.Close(); }
+        }
+
+        [Fact]
+        public void EditorMenuItems()
+        {
+            var cwd = Directory.GetCurrentDirectory();
+            var work = Path.Combine(Path.GetTempPath(), "t9-work-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(work, "Assets", "Editor"));
+            File.WriteAllText(Path.Combine(work, "Assets", "Editor", "ad_tokens.txt"), "level_up k1 abc\nbuy k2 -\nshare k3 xyz\n");
+            using (var run = new GameRun())
+            {
+                Directory.SetCurrentDirectory(work);
+                try { Assert.Equal("", run.Do("menu /SceneTools generate tokens")); }
+                finally { Directory.SetCurrentDirectory(cwd); }
+                Assert.Equal("eventName;key;adjustToken;adjustTokenRel\nlevel_up;e1;abc;abc\nshare;e3;xyz;xyz",
+                    File.ReadAllText(Path.Combine(work, "Assets", "Editor", "ad_tokens_out.txt")));
+
+                var pair = (RectTransform)GameRun.Find(Tiles).transform;
+                pair.localScale = Vector3.one * 3;
+                run.Do($"menu {Tiles} Apply");
+                Assert.Equal(((RectTransform)pair.parent).rect.width / pair.rect.width, pair.localScale.x, 3);
+
+                OpenGame(run);
+                run.Do("menu /GameManager SAVE", () => MainManager.Instance.SavedWorksList.SaveOfImageId("free2") != null);
+                run.Do("menu /Runtime Image Saver Create Current Capture");
+                Assert.True(GameRun.Find<RawImage>("/Game/Runtime Image(Clone)").texture.width > 0);
+
+                Assert.True(PlayerPrefs.HasKey("SessionId"));
+                run.Do("menu /SceneTools Clear PlayerPrefs");
+                Assert.False(PlayerPrefs.HasKey("SessionId"));
+            }
+            using (var run = new GameRun(online: false, scene: "TestIAP"))
+            {
+                GameRun.Until(() => run.Printed.Contains("RegionInfo there"));
+                run.Do("menu /TestIAP aaa");
+                Assert.Equal(2, run.Printed.Split("RegionInfo there").Length - 1);
+
+                PlayerPrefs.SetInt("t9", 1);
+                SceneManager.LoadScene("Splash");
+                Player.Frame();
+                run.Do("menu /SplashCanvas Clear PlayerPrefs");
+                Assert.False(PlayerPrefs.HasKey("t9"));
+            }
+        }
+
+        [Fact]
+        public void LayoutHelpersInTheirScenes()
+        {
+            using var run = new GameRun(scene: "Initializing");
+            Assert.False(GameRun.Find("/Canvas/CheatButton").activeSelf);
+            GameRun.Until(() => GameRun.Find("/Menu") != null && GameRun.MainManagerStarted, 20);
+
+            var waiter = Commands.Find($"{Tiles}[1]/Left/Waiter");
+            waiter.SetActive(true);
+            var image = waiter.GetComponent<Image>();
+            var origins = new System.Collections.Generic.HashSet<int>();
+            GameRun.Until(() => origins.Add(image.fillOrigin) && origins.Count == 2, 2);
+            Assert.InRange(image.fillAmount, 0f, 1f);
+            waiter.SetActive(false);
+
+            var n = Device.Shown.Count;
+            run.Do($"click {Tiles}[0]/Left", () => Device.Shown.Skip(n).Contains("[device:sound] click"));
+
+            run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
+            GameRun.Wait(0.1f);
+            var more = GameRun.Find<MaxLimitWidthRectTransform>("/Menu/Pages/More");
+            var limit = more.limitTransform.rect.width;
+            var rt = (RectTransform)more.transform;
+            Assert.Equal(Math.Min(1f, limit / rt.sizeDelta.x), rt.localScale.x, 3);
+        }
+    }
+}
