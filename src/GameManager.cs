@@ -202,6 +202,10 @@ public class GameManager : MonoBehaviour
 			if(item != null) {
 				TryClick(item, clickPosition);
 			}
+			// Any other unfinished piece hit is tinted with the selected colour as a wrong pick.
+			else {
+				listImages.FirstOrDefault(i => !i.IsComplete)?.TryColor(clickPosition, m_currentSelectedSymbol);
+			}
 		}
 	}
 

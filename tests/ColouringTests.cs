@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.Json;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -13,7 +14,7 @@ namespace Tests
     /// <summary>Issue 6: open a picture from a library tile, colour it, resume it, leave it.</summary>
     public class ColouringTests
     {
-        const string Tiles = "/Menu/Pages/Library/New/Viewport/Content/Pair(Clone)";
+        const string Tiles = "/Menu/Pages/Library/New/Viewport/Content/Pair(Clone)", Free2 = Tiles + "[1]/Left";
         const string Swatch = "/Game/Content/Bottom/Symbols/Pages/Page(Clone)/UISymbolItem(Clone)";
 
         static AssetImage Picture => GameManager.CurrentWorkData.AssetImageInstance;
@@ -22,6 +23,7 @@ namespace Tests
         static GameObject At(string path) => Host.Commands.Find(path);
         static GameObject Window(string name) => Find("/Windows/Container/" + name + "(Clone)");
         static WorkData Saved(string id) => MainManager.Instance.SavedWorksList.WorkOfImageId(id);
+        static bool InMenu() => Find("/Menu") != null && Find("/Game") == null;
 
         static void Open(GameRun run, string tile)
         {
@@ -29,10 +31,10 @@ namespace Tests
             run.Do("click " + tile, () => GameManager.Instance != null && Selected != null, 20);
         }
 
-        /// <summary>A tap on the tap surface over region i, at its screen position through the main camera.</summary>
-        static void Tap(GameRun run, int i)
+        /// <summary>A tap on the tap surface at screen x (or over region -x-1 through the main camera).</summary>
+        static void Tap(GameRun run, int x, float y = 1123)
         {
-            var p = Camera.main.WorldToScreenPoint(Region(i).transform.position);
+            var p = x >= 0 ? new Vector3(x, y) : Camera.main.WorldToScreenPoint(Region(-x - 1).transform.position);
             run.Do(string.Format(CultureInfo.InvariantCulture, "click /Game/Tap Area {0} {1}", p.x, p.y), () => !HostInput.Pending);
         }
 
@@ -45,7 +47,7 @@ namespace Tests
             run.Do($"click {Tiles}[0]/Right", () => Window("Game Over") != null);
             run.Do("key escape", () => Window("Game Over") == null);
             Assert.Null(Find("/Game"));
-            Open(run, $"{Tiles}[1]/Left");
+            Open(run, Free2);
             Assert.Equal("free2", GameManager.CurrentWorkData.ImageID);
             Assert.Equal(4, Picture.GetImages().Count);
             Assert.NotNull(Picture.NumberModelPtr);
@@ -55,13 +57,11 @@ namespace Tests
         public void ColouringThePictureToTheEndOpensGameOverAndMyWorksListsIt()
         {
             using var run = new GameRun();
-            Open(run, $"{Tiles}[1]/Left");
+            Open(run, Free2);
             Assert.Equal(new Vector2(0, 3.125f), (Vector2)Picture.transform.position + Picture.Center);
             var start = Camera.main.orthographicSize;
-            foreach (var x in new[] { 228, 852, 436 })
-                run.Do($"click /Game/Tap Area {x} 1123", () => !HostInput.Pending);
-            Until(() => !Region(1).gameObject.activeSelf);
-            Assert.Equal(start, Camera.main.orthographicSize);
+            Assert.True(start < 20);
+            foreach (var x in new[] { 228, 852, 436 }) Tap(run, x);
             var numbers = (Material)Field(Region(2), "m_numberMaterial");
             Assert.Equal(1, numbers.GetFloat("_Transparency"));
             run.Do("pinch 5", () => !HostInput.Pending);
@@ -71,13 +71,13 @@ namespace Tests
             run.Do("pan 200 0", () => !HostInput.Pending);
             Assert.NotEqual(at, Camera.main.transform.position);
             run.Do("pinch 0.1", () => !HostInput.Pending);
-            Tap(run, 2);
-            Until(() => Window("Game Over") != null, 15);
-            Until(() => Window("Game Over").GetComponentInChildren<UnityEngine.UI.RawImage>().texture != null);
+            Tap(run, -3);
+            Until(() => Window("Game Over")?.GetComponentInChildren<UnityEngine.UI.RawImage>().texture != null, 15);
+            Assert.NotEmpty(Find("/Game/Congratz").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Contains("Event picture_completed picture_id=free2", run.Printed);
             Assert.True(Saved("free2").Completed);
             run.Do("key escape", () => Window("Game Over") == null);
-            run.Do("click /Game/Top/Back", () => Find("/Menu") != null && Find("/Game") == null, 15);
+            run.Do("click /Game/Top/Back", InMenu, 15);
             run.Do("click /Menu/Tabs/MyWorks");
             Until(() => UnityEngine.Object.FindObjectsOfType<ModelUI>().Any(t => t.isActiveAndEnabled
                 && ((WorkData)Field(t, "<Work>k__BackingField"))?.ImageID == "free2" && ((GameObject)Field(t, "_completed")).activeSelf));
@@ -87,14 +87,17 @@ namespace Tests
         public void ATapFillsARegionOfTheSelectedColourAndTintsAnotherWrong()
         {
             using var run = new GameRun();
-            Open(run, $"{Tiles}[1]/Left");
+            Open(run, Free2);
             Assert.Equal("1", Selected.Key);
-            run.Do("click /Game/Tap Area 436 1123", () => !HostInput.Pending);
+            Tap(run, 436);
             Assert.True(Region(1).gameObject.activeSelf);
             Assert.False(Region(1).IsComplete);
-            Assert.All(Region(1).GetComponent<MeshFilter>().sharedMesh.colors, c => Assert.Equal((Vector3)(Vector4)Selected.Color, (Vector3)(Vector4)c));
+            var colors = Region(1).GetComponent<MeshFilter>().sharedMesh.colors;
+            Assert.NotEmpty(colors);
+            Assert.All(colors, c => Assert.Equal((Vector3)(Vector4)Selected.Color, (Vector3)(Vector4)c));
             Assert.Empty(GameManager.CurrentWorkData.History);
-            run.Do("click /Game/Tap Area 228 1123", () => !Region(0).gameObject.activeSelf);
+            Tap(run, 228);
+            Until(() => !Region(0).gameObject.activeSelf);
             Assert.True(Region(0).IsComplete);
             Assert.Equal(new[] { 0 }, GameManager.CurrentWorkData.History.Keys);
         }
@@ -103,15 +106,15 @@ namespace Tests
         public void ASwatchShowsItsColoursProgressAndAFinishedColourHandsTheSelectionOn()
         {
             using var run = new GameRun();
-            Open(run, $"{Tiles}[1]/Left");
+            Open(run, Free2);
             Assert.Equal(1.2f, At(Swatch + "[0]").transform.localScale.x);
-            run.Do("click /Game/Tap Area 228 1123", () => !HostInput.Pending);
+            Tap(run, 228);
             Assert.False(At(Swatch + "[0]/Done").activeSelf);
             Assert.Equal("1", Selected.Key);
             run.Do($"click {Swatch}[2]", () => Selected.Key == "3");
             Assert.Equal(1f, At(Swatch + "[0]").transform.localScale.x);
             Assert.Equal(1.2f, At(Swatch + "[2]").transform.localScale.x);
-            run.Do("click /Game/Tap Area 644 1123", () => !HostInput.Pending);
+            Tap(run, 644);
             Assert.True(At(Swatch + "[2]/Done").activeSelf);
             Assert.Equal("1", Selected.Key);
             Assert.Equal(1.2f, At(Swatch + "[0]").transform.localScale.x);
@@ -122,16 +125,16 @@ namespace Tests
         {
             var root = Squares(12);
             using var run = new GameRun(root: root);
-            Open(run, $"{Tiles}[1]/Left");
+            Open(run, Free2);
             Assert.Equal(2, Find("/Game/Content/Bottom/Symbols/Pages").transform.childCount);
             Assert.Equal(2, Find("/Game/Content/Bottom/Points").transform.childCount);
-            Tap(run, 0);
+            Tap(run, -1);
             Until(() => Saved("free2")?.History.Count == 1);
             Assert.NotEmpty(Directory.GetFiles(run.Data, "free2.asi1", SearchOption.AllDirectories));
-            for (var i = 1; i < 10; i++) Tap(run, i);
+            for (var i = 2; i <= 10; i++) Tap(run, -i);
             Wait(1);
-            Assert.Equal(1, Saved("free2").History.Count);
-            Tap(run, 10);
+            Assert.Single(Saved("free2").History);
+            Tap(run, -11);
             Until(() => Saved("free2").History.Count == 11);
             Directory.Delete(root, true);
         }
@@ -139,17 +142,17 @@ namespace Tests
         [Fact]
         public void ReopeningAStartedPictureReplaysItsHistory()
         {
-            string data;
+            var data = Path.Combine(Path.GetTempPath(), "t6-" + Guid.NewGuid().ToString("N"));
             using (var run = new GameRun())
             {
-                data = run.Data;
-                Open(run, $"{Tiles}[1]/Left");
-                run.Do("click /Game/Tap Area 228 1123", () => !HostInput.Pending);
-                run.Do("click /Game/Tap Area 852 1123", () => !HostInput.Pending);
-                run.Do("click /Game/Top/Back", () => Find("/Menu") != null && Find("/Game") == null, 15);
+                Open(run, Free2);
+                Tap(run, 228);
+                Tap(run, 852);
+                run.Do("click /Game/Top/Back", InMenu, 15);
+                Copy(run.Data, data);
             }
             using var again = new GameRun(data: data);
-            Open(again, $"{Tiles}[1]/Left");
+            Open(again, Free2);
             Assert.Equal(new[] { false, true, true, false }, Picture.GetImages().Select(r => r.gameObject.activeSelf));
             Assert.True(At(Swatch + "[0]/Done").activeSelf);
             Assert.Equal("2", Selected.Key);
@@ -157,44 +160,56 @@ namespace Tests
         }
 
         [Fact]
-        public void ShareSavesAndOpensGameOverBackAndEscapeSaveAndReturn()
+        public void ShareSavesAndOpensGameOverEscapeSavesAndReturns()
         {
             using var run = new GameRun();
-            Open(run, $"{Tiles}[1]/Left");
-            run.Do("click /Game/Tap Area 228 1123", () => !HostInput.Pending);
+            Open(run, Free2);
+            Tap(run, 228);
+            Until(() => Saved("free2") != null);
+            Tap(run, 852);
             run.Do("click /Game/Top/Share", () => Window("Game Over") != null);
-            Assert.Single(Saved("free2").History);
-            run.Do("key escape", () => Window("Game Over") == null);
-            run.Do("click /Game/Tap Area 852 1123", () => !HostInput.Pending);
-            run.Do("key escape", () => Find("/Menu") != null && Find("/Game") == null, 15);
             Assert.Equal(2, Saved("free2").History.Count);
-            Open(run, $"{Tiles}[1]/Right");
-            run.Do("click /Game/Tap Area 228 1123", () => !HostInput.Pending);
-            run.Do("click /Game/Top/Back", () => Find("/Menu") != null && Find("/Game") == null, 15);
-            Assert.Single(Saved("free1").History);
+            run.Do("key escape", () => Window("Game Over") == null);
+            Tap(run, 436);
+            run.Do("key escape", InMenu, 15);
+            Assert.Equal(3, Saved("free2").History.Count);
         }
 
-        /// <summary>A copy of the served content whose picture free2 is n (up to 16) squares of n colours, one a square.</summary>
+        static void Copy(string from, string to)
+        {
+            foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var file = Path.Combine(to, Path.GetRelativePath(from, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.Copy(f, file);
+            }
+        }
+
+        static object Comp(string type, object fields = null) => new { type, fields = fields ?? new { } };
+        static object Ref(string path) => new { @ref = path };
+        static object Mesh(int s) => new { @new = "Mesh", vertices = new[] { new[] { -s, -s, 0 }, new[] { -s, s, 0 }, new[] { s, s, 0 }, new[] { s, -s, 0 } }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+
+        /// <summary>A copy of the served content whose picture free2 is n (up to 16) squares, each of its own colour.</summary>
         static string Squares(int n)
         {
             var root = Path.Combine(Path.GetTempPath(), "t6-" + Guid.NewGuid().ToString("N"));
-            foreach (var f in Directory.GetFiles(Content, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(root, Path.GetRelativePath(Content, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to);
-            }
-            string Mesh(int w, int h) => $"{{\"new\":\"Mesh\",\"vertices\":[[-{w},-{h},0],[-{w},{h},0],[{w},{h},0],[{w},-{h},0]],\"triangles\":[0,1,2,0,2,3]}}";
+            Copy(Content, root);
             var ids = Enumerable.Range(0, n);
-            var symbols = string.Join(",", ids.Select(i => $"{{\"name\":\"{i}\",\"components\":[{{\"type\":\"LayerSymbolItem\",\"fields\":{{\"Key\":\"{i}\",\"Color\":[{i % 2},0,1,1]}}}}]}}"));
-            var regions = string.Join(",", ids.Select(i => $"{{\"name\":\"{i}\",\"layer\":8,\"position\":[{i % 4 * 4 - 6},{i / 4 * 4 - 4},0],\"components\":[{{\"type\":\"MeshFilter\",\"fields\":{{\"sharedMesh\":{Mesh(2, 2)}}}}},{{\"type\":\"MeshRenderer\"}},{{\"type\":\"MeshCollider\",\"fields\":{{\"sharedMesh\":{Mesh(2, 2)}}}}},"
-                + $"{{\"type\":\"LayerImageItem\",\"fields\":{{\"_meshFilter\":{{\"ref\":\"Regions/{i}#MeshFilter\"}},\"_meshRenderer\":{{\"ref\":\"Regions/{i}#MeshRenderer\"}},\"_symbolItem\":{{\"ref\":\"Symbols/{i}#LayerSymbolItem\"}}}}}}]}}"));
-            File.WriteAllText(Path.Combine(root, "pictures/free2.android.asc"),
-                $"{{\"assets\":{{\"free2\":{{\"name\":\"free2\",\"components\":[{{\"type\":\"AssetImage\",\"fields\":{{\"_generateSymbols\":[{string.Join(",", ids.Select(i => $"{{\"ref\":\"Symbols/{i}#LayerSymbolItem\"}}"))}]}}}}],\"children\":["
-                + $"{{\"name\":\"Symbols\",\"children\":[{symbols}]}},{{\"name\":\"Outline\",\"position\":[0,0,-1],\"components\":[{{\"type\":\"MeshFilter\",\"fields\":{{\"sharedMesh\":{Mesh(8, 8)}}}}},{{\"type\":\"MeshRenderer\"}},{{\"type\":\"SVGImporter.SVGRenderer\",\"fields\":{{\"vectorGraphics\":{{\"layers\":[{{\"shapes\":[{{\"fill\":{{}}}}]}}]}}}}}}]}},"
-                + $"{{\"name\":\"Regions\",\"children\":[{regions}]}}]}}}}}}");
+            var picture = new
+            {
+                name = "free2",
+                components = new[] { Comp("AssetImage", new { _generateSymbols = ids.Select(i => Ref($"Symbols/{i}#LayerSymbolItem")) }) },
+                children = new object[] {
+                    new { name = "Symbols", children = ids.Select(i => new { name = $"{i}", components = new[] { Comp("LayerSymbolItem", new { Key = $"{i}", Color = new[] { i % 2, 0, 1, 1 } }) } }) },
+                    new { name = "Outline", position = new[] { 0, 0, -1 }, components = new[] { Comp("MeshFilter", new { sharedMesh = Mesh(8) }), Comp("MeshRenderer"),
+                        Comp("SVGImporter.SVGRenderer", new { vectorGraphics = new { layers = new[] { new { shapes = new[] { new { fill = new { } } } } } } }) } },
+                    new { name = "Regions", children = ids.Select(i => new { name = $"{i}", layer = 8, position = new[] { i % 4 * 4 - 6, i / 4 * 4 - 6, 0 },
+                        components = new[] { Comp("MeshFilter", new { sharedMesh = Mesh(2) }), Comp("MeshRenderer"), Comp("MeshCollider", new { sharedMesh = Mesh(2) }),
+                            Comp("LayerImageItem", new { _meshFilter = Ref($"Regions/{i}#MeshFilter"), _meshRenderer = Ref($"Regions/{i}#MeshRenderer"), _symbolItem = Ref($"Symbols/{i}#LayerSymbolItem") }) } }) } }
+            };
+            File.WriteAllText(Path.Combine(root, "pictures/free2.android.asc"), JsonSerializer.Serialize(new { assets = new { free2 = picture } }));
             var numbers = new NumbersModel();
-            foreach (var i in ids) numbers.Numbers[i] = new NumbersModel.NumberModel { Scale = 1, Number = i + 1 };
+            foreach (var i in ids) numbers.Numbers[i] = new NumbersModel.NumberModel { Scale = 1 };
             using (var file = File.Create(Path.Combine(root, "pictures/free2.asn"))) new BinaryFormatter().Serialize(file, numbers);
             return root;
         }

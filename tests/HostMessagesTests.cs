@@ -18,16 +18,18 @@ namespace Tests
     {
         const string Tiles = "/Menu/Pages/Library/New/Viewport/Content/Pair(Clone)";
 
-        static string CopyContent()
+        /// <summary>A run on its own copy of the content, kept in its data folder (deleted with the run).</summary>
+        static GameRun RunOnCopy(out string root)
         {
-            var root = Path.Combine(Path.GetTempPath(), "t9-content-" + Guid.NewGuid().ToString("N"));
+            var data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            root = Path.Combine(data, "content");
             foreach (var f in Directory.GetFiles(GameRun.Content, "*", SearchOption.AllDirectories))
             {
                 var to = Path.Combine(root, Path.GetRelativePath(GameRun.Content, f));
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(f, to);
             }
-            return root;
+            return new GameRun(data: data, root: root);
         }
 
         static bool Shown(string text) { lock (Device.Shown) return Device.Shown.Any(s => s.Contains(text)); }
@@ -35,12 +37,10 @@ namespace Tests
         static void OpenGame(GameRun run) =>
             run.Do($"click {Tiles}[1]/Left", () => GameRun.Find("/Game") != null && SceneTools.EventSystemActive && !SceneTools.SceneNowLoading, 15);
 
-
         [Fact]
         public void FocusAwayOverTenSecondsFetchesImagesAgainAndPauseReachesTheTutorial()
         {
-            var root = CopyContent();
-            using var run = new GameRun(root: root);
+            using var run = RunOnCopy(out var root);
             File.WriteAllText(Path.Combine(root, "versions"), "{\"versions\": {\"images\": 2, \"localization\": 1}}");
             run.Do("focus false");
             run.Do("focus true");
@@ -48,10 +48,9 @@ namespace Tests
             Assert.Equal(1, AppData.VersionImages);
             run.Do("focus false");
             SceneKit.Set(MainManager.Instance, "m_hidetime", DateTime.Now.AddSeconds(-11));
-            run.Do("focus true", () => AppData.VersionImages == 2);
+            run.Do("focus true", () => AppData.VersionImages == 2 && SceneTools.EventSystemActive);
 
-            run.Do("click /Menu/Tabs/More");
-            Assert.True(Player.RunUntil(() => GameRun.Find("/Menu/Pages/More").activeInHierarchy, 5), run.Printed + string.Join("\n", Device.Shown));
+            run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
             run.Do("click /Menu/Pages/More/HowToPlay", () => run.Printed.Contains("tutorial_screenWelcome_displayed"), 15);
             GameRun.Wait(0.1f);
             run.Do("focus false");
@@ -96,8 +95,7 @@ namespace Tests
         [Fact]
         public void BugReporterPostsIssueAttachmentAndNote()
         {
-            var root = CopyContent();
-            using var run = new GameRun(root: root);
+            using var run = RunOnCopy(out var root);
             OpenGame(run);
             var reporter = GameRun.Find("/Game/Top/Jira").GetComponent<SendJiraImage>();
             run.Do("hold /Game/Top/Jira/Icon 1", () => !HostInput.Pending);
@@ -155,11 +153,11 @@ namespace Tests
         public void EditorMenuItems()
         {
             var cwd = Directory.GetCurrentDirectory();
-            var work = Path.Combine(Path.GetTempPath(), "t9-work-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(work, "Assets", "Editor"));
-            File.WriteAllText(Path.Combine(work, "Assets", "Editor", "ad_tokens.txt"), "level_up k1 abc\nbuy k2 -\nshare k3 xyz\n");
             using (var run = new GameRun())
             {
+                var work = Path.Combine(run.Data, "work");
+                Directory.CreateDirectory(Path.Combine(work, "Assets", "Editor"));
+                File.WriteAllText(Path.Combine(work, "Assets", "Editor", "ad_tokens.txt"), "level_up k1 abc\nbuy k2 -\nshare k3 xyz\n");
                 Directory.SetCurrentDirectory(work);
                 try { Assert.Equal("", run.Do("menu /SceneTools generate tokens")); }
                 finally { Directory.SetCurrentDirectory(cwd); }
@@ -215,9 +213,10 @@ namespace Tests
             run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
             GameRun.Wait(0.1f);
             var more = GameRun.Find<MaxLimitWidthRectTransform>("/Menu/Pages/More");
-            var limit = more.limitTransform.rect.width;
-            var rt = (RectTransform)more.transform;
-            Assert.Equal(Math.Min(1f, limit / rt.sizeDelta.x), rt.localScale.x, 3);
+            Assert.Equal(1, more.transform.localScale.x);
+            more.limitTransform.sizeDelta = new Vector2(540, 1920);
+            GameRun.Wait(0.1f);
+            Assert.Equal(540 / ((RectTransform)more.transform).sizeDelta.x, more.transform.localScale.x, 3);
         }
     }
 }

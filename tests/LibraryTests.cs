@@ -158,7 +158,7 @@ namespace Tests
         /// <summary>A copy of the served content, edited.</summary>
         static string Root(Action<string> edit)
         {
-            var root = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
+            var root = Path.Combine(Path.GetTempPath(), "t5-content-" + Guid.NewGuid().ToString("N"));
             foreach (var file in Directory.GetFiles(GameRun.Content, "*", SearchOption.AllDirectories))
             {
                 var to = root + file.Substring(GameRun.Content.Length);
