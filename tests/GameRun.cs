@@ -47,14 +47,26 @@ namespace Tests
 
         public static bool MainManagerStarted => (bool)Field(MainManager.Instance, "m_IsInited");
 
-        /// <summary>Every static of the game's own assembly back to its initial value.</summary>
+        /// <summary>The game's statics as they stand before any run (their initializers run on first read).</summary>
+        static readonly (FieldInfo field, object value)[] s_statics = typeof(MainManager).Assembly.GetTypes()
+            .Where(t => !t.IsGenericTypeDefinition)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral).Select(f => (f, f.GetValue(null))).ToArray();
+
+        /// <summary>Every static of the game's own assembly back to its initial value; a read-only one
+        /// holding a collection is emptied, one holding a game object gets a new object's fields.</summary>
         static void ResetGameStatics()
         {
-            foreach (var type in typeof(MainManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            foreach (var (f, value) in s_statics)
             {
-                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                type.TypeInitializer?.Invoke(null, null);
+                if (!f.IsInitOnly) f.SetValue(null, value);
+                else if (value is System.Collections.IDictionary d) d.Clear();
+                else if (value != null && value.GetType().Assembly == f.DeclaringType.Assembly)
+                {
+                    var fresh = Activator.CreateInstance(value.GetType(), true);
+                    foreach (var i in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        i.SetValue(value, i.GetValue(fresh));
+                }
             }
         }
 

@@ -29,8 +29,6 @@ namespace Tests
         static GameRun OpenMore(string data = null)
         {
             var run = new GameRun(data: data);
-            // Work-around: GameRun's static reset leaves these at false, not their initial true (REQUESTS.md).
-            TutorialManager.LetsRepeat = TutorialManager.LetsRepeatStop = true;
             run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
             return run;
         }

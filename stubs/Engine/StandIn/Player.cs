@@ -21,7 +21,7 @@ namespace StandIn
 		static readonly List<Invocation> s_Invokes = new List<Invocation>();
 		static readonly List<(Object obj, float at)> s_Destroys = new List<(Object, float)>();
 		static readonly ConcurrentQueue<(SendOrPostCallback cb, object state)> s_Posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
-		static readonly MainContext s_Context = new MainContext();
+		static MainContext s_Context = new MainContext();   // a new one at each Reset
 		static Thread s_MainThread;
 		static double s_LastFrame = -1;
 		internal static bool Deferring;   // a scene's build() is running: Awake/OnEnable wait for its end
@@ -30,7 +30,8 @@ namespace StandIn
 
 		sealed class MainContext : SynchronizationContext
 		{
-			public override void Post(SendOrPostCallback d, object state) => s_Posted.Enqueue((d, state));
+			// Continuations of a world that Reset cleared are dropped, as when play mode ends.
+			public override void Post(SendOrPostCallback d, object state) { if (this == s_Context) s_Posted.Enqueue((d, state)); }
 			public override void Send(SendOrPostCallback d, object state)
 			{
 				if (IsMainThread) d(state);
@@ -312,6 +313,7 @@ namespace StandIn
 			foreach (var mb in s_Behaviours) mb.m_Destroyed = true;
 			s_Roots.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroys.Clear();
 			while (s_Posted.TryDequeue(out _)) { }
+			s_Context = new MainContext();
 			while (s_Next.TryDequeue(out _)) { }
 			s_LastFrame = -1; Deferring = false; s_MainThread = Thread.CurrentThread;
 			Time.Reset(); Application.Reset(); Screen.Reset(); LayerMask.Reset();
