@@ -46,7 +46,6 @@ public static class AwaitExtensions
 	public static InstructionAwaiter<AsyncOperation> GetAwaiter(this AsyncOperation operation) => Done(operation, () => operation);
 	public static InstructionAwaiter<AssetBundle> GetAwaiter(this AssetBundleCreateRequest request) => Done(request, () => request.assetBundle);
 	public static InstructionAwaiter<Object> GetAwaiter(this AssetBundleRequest request) => Done(request, () => request.asset);
-	public static InstructionAwaiter<Object> GetAwaiter(this ResourceRequest request) => Done(request, () => request.asset);
 
 	static InstructionAwaiter<T> Done<T>(AsyncOperation operation, Func<T> result)
 	{

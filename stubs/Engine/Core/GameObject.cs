@@ -14,12 +14,7 @@ namespace UnityEngine
 		internal RectTransform m_Transform;
 		string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
@@ -30,15 +25,12 @@ namespace UnityEngine
 			if (!m_Asset) StandIn.Player.AddRoot(this);
 		}
 
-		public GameObject gameObject => this;
 		public Transform transform => m_Transform;
 		public int layer { get; set; }
 		public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
-		public bool isStatic { get; set; }
 		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy => m_ActiveSelf && !m_Destroyed && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy);
 		[Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
-		public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 		public bool CompareTag(string t) => m_Tag == t;
 
 		// live: its components get messages
@@ -55,8 +47,6 @@ namespace UnityEngine
 		{
 			if (m_Destroyed) return null;
 			if (type == typeof(Transform) || type == typeof(RectTransform)) return m_Transform;
-			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			return Attach(c, true);
 		}
@@ -73,11 +63,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c));
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type);
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-		public Component[] GetComponents(Type type) => m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray();
 		public T[] GetComponents<T>() => m_Components.Where(c => !c.m_Destroyed && c is T).Cast<T>().ToArray();
-		public void GetComponents<T>(List<T> result) { result.Clear(); result.AddRange(GetComponents<T>()); }
 
 		public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
@@ -88,8 +74,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public void GetComponentsInChildren<T>(List<T> result) => GetComponentsInChildren(false, result);
 		static void Collect(GameObject go, Type type, bool includeInactive, List<Component> list)
 		{
 			if (!includeInactive && !go.activeInHierarchy) return;
@@ -106,7 +90,6 @@ namespace UnityEngine
 					list.AddRange(t.gameObject.m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)));
 			return list.ToArray();
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -116,24 +99,6 @@ namespace UnityEngine
 			if (!found && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var go in SelfAndDescendants().ToList()) go.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public static GameObject Find(string name)
-		{
-			if (name.Contains('/')) { var g = StandIn.Player.Find(name.StartsWith("/") ? name : "/" + name); return g != null && g.activeInHierarchy ? g : null; }
-			foreach (var root in StandIn.Player.Roots)
-				foreach (var go in root.SelfAndDescendants())
-					if (go.name == name && go.activeInHierarchy) return go;
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-			=> StandIn.Player.Roots.SelectMany(r => r.SelfAndDescendants()).Where(g => g.activeInHierarchy && g.CompareTag(tag)).ToArray();
 
 		internal IEnumerable<GameObject> SelfAndDescendants()
 		{

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal bool m_Destroyed;
 		string m_Name = "";
 		public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => m_InstanceID;
 
 		internal static bool Alive(Object o) => (object)o != null && !o.m_Destroyed;
@@ -46,14 +45,9 @@ namespace UnityEngine
 			go.transform.root.gameObject.m_DontDestroy = true;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object => (T)StandIn.Cloner.Instantiate(original, null, false, null, null);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)StandIn.Cloner.Instantiate(original, parent, false, null, null);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)StandIn.Cloner.Instantiate(original, parent, worldPositionStays, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)StandIn.Cloner.Instantiate(original, null, false, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)StandIn.Cloner.Instantiate(original, parent, false, position, rotation);
-		public static Object Instantiate(Object original) => StandIn.Cloner.Instantiate(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => StandIn.Cloner.Instantiate(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => StandIn.Cloner.Instantiate(original, null, false, position, rotation);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();

@@ -1,7 +1,6 @@
 // Part of the engine stand-in (stands in for UnityEngine.PlayerPrefs): a JSON file in persistentDataPath.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 

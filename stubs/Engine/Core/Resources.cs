@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -16,7 +15,6 @@ namespace UnityEngine
 
 	public class AssetBundleRequest : ResourceRequest
 	{
-		public Object[] allAssets => m_Asset != null ? new[] { m_Asset } : new Object[0];
 	}
 
 	public class AssetBundleCreateRequest : AsyncOperation
@@ -40,22 +38,12 @@ namespace UnityEngine
 			}
 			return s_Cache[path] = o;
 		}
-		public static Object Load(string path, Type systemTypeInstance) => As(Load(path), systemTypeInstance);
 		public static T Load<T>(string path) where T : Object => (T)As(Load(path), typeof(T));
 		internal static Object As(Object asset, Type type)
 		{
 			if (asset == null || type.IsInstanceOfType(asset)) return asset;
 			if (asset is GameObject g && typeof(Component).IsAssignableFrom(type)) return g.GetComponent(type);
 			return null;
-		}
-
-		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-		public static ResourceRequest LoadAsync(string path, Type type)
-		{
-			var r = new ResourceRequest { m_Asset = Load(path, type) };
-			StandIn.Player.NextFrame(r.Complete);
-			return r;
 		}
 
 		// Scene objects of the type, inactive ones included, as an array of that type.
@@ -72,7 +60,6 @@ namespace UnityEngine
 			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
 			return (Object[])arr;
 		}
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object => (T[])FindObjectsOfTypeAll(typeof(T));
 
 		public static AsyncOperation UnloadUnusedAssets()
 		{
@@ -80,7 +67,6 @@ namespace UnityEngine
 			op.Complete();
 			return op;
 		}
-		public static void UnloadAsset(Object assetToUnload) { } // assets are plain objects here
 	}
 
 	public class AssetBundle : Object
@@ -123,14 +109,8 @@ namespace UnityEngine
 			return r;
 		}
 
-		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => s_Loaded.ToList();
-		public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (var b in s_Loaded.ToList()) b.Unload(unloadAllObjects); }
-
 		public string[] GetAllAssetNames() => m_Assets.Keys.ToArray();
-		public bool Contains(string name) => m_Assets.ContainsKey(name);
 
-		public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-		public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
 		public Object LoadAsset(string name, Type type)
 		{
 			if (m_Destroyed || !m_Assets.TryGetValue(name, out var e)) return null;
@@ -142,9 +122,7 @@ namespace UnityEngine
 			}
 			return Resources.As(o, type);
 		}
-		public Object[] LoadAllAssets() => m_Assets.Keys.Select(LoadAsset).ToArray();
 
-		public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
 		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
 		public AssetBundleRequest LoadAssetAsync(string name, Type type)
 		{

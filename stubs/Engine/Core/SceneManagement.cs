@@ -6,21 +6,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single = 0, Additive = 1 }
+	public enum LoadSceneMode { Single = 0 }
 
 	public struct Scene : IEquatable<Scene>
 	{
 		internal SceneManager.Entry m_Entry;
-		public string name => m_Entry?.name;
 		public int buildIndex => m_Entry?.index ?? -1;
-		public string path => m_Entry == null ? null : "Assets/Scenes/" + m_Entry.name + ".unity";
-		public bool isLoaded => m_Entry != null && m_Entry == SceneManager.s_Active;
 		public int handle => m_Entry?.GetHashCode() ?? 0;
-		public int rootCount => GetRootGameObjects().Length;
-		public bool IsValid() => m_Entry != null;
-		public GameObject[] GetRootGameObjects() => isLoaded ? StandIn.Player.Roots.Where(r => !r.m_DontDestroy).ToArray() : new GameObject[0];
-		public static bool operator ==(Scene a, Scene b) => a.m_Entry == b.m_Entry;
-		public static bool operator !=(Scene a, Scene b) => a.m_Entry != b.m_Entry;
 		public bool Equals(Scene o) => m_Entry == o.m_Entry;
 		public override bool Equals(object o) => o is Scene s && Equals(s);
 		public override int GetHashCode() => handle;
@@ -36,14 +28,8 @@ namespace UnityEngine.SceneManagement
 		static int s_PendingFrame;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-		public static int sceneCount => s_Active != null ? 1 : 0;
-		public static int sceneCountInBuildSettings => s_Scenes.Count == 0 ? 0 : s_Scenes.Max(s => s.index) + 1;
 		public static Scene GetActiveScene() => new Scene { m_Entry = s_Active };
-		public static Scene GetSceneByName(string name) => new Scene { m_Entry = s_Scenes.FirstOrDefault(s => s.name == name) };
-		public static Scene GetSceneByBuildIndex(int index) => new Scene { m_Entry = s_Scenes.FirstOrDefault(s => s.index == index) };
 
 		internal static void Add(string name, int buildIndex, Action build)
 		{
@@ -57,19 +43,11 @@ namespace UnityEngine.SceneManagement
 			if (e == null) Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
 			return e;
 		}
-		static Entry Lookup(int index)
-		{
-			var e = s_Scenes.FirstOrDefault(s => s.index == index);
-			if (e == null) Debug.LogError("Cannot load scene: Invalid scene with build index " + index);
-			return e;
-		}
 
 		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 		public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(Lookup(sceneName), null);
-		public static void LoadScene(int sceneBuildIndex) => Request(Lookup(sceneBuildIndex), null);
 		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Request(Lookup(sceneName), new AsyncOperation());
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Request(Lookup(sceneBuildIndex), new AsyncOperation());
 
 		static AsyncOperation Request(Entry e, AsyncOperation op)
 		{
@@ -91,12 +69,9 @@ namespace UnityEngine.SceneManagement
 			}
 			var e = s_Pending;
 			s_Pending = null; s_PendingOp = null;
-			var old = GetActiveScene();
 			s_Active = e;
 			Time.LevelStart = Time.time;
 			StandIn.Player.Build(e.build);
-			if (old.IsValid()) Raise(() => sceneUnloaded?.Invoke(old));
-			Raise(() => activeSceneChanged?.Invoke(old, GetActiveScene()));
 			Raise(() => sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single));
 			op?.Complete();
 		}
@@ -105,7 +80,7 @@ namespace UnityEngine.SceneManagement
 		internal static void Reset()
 		{
 			s_Scenes.Clear(); s_Active = null; s_Pending = null; s_PendingOp = null;
-			sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+			sceneLoaded = null;
 		}
 	}
 }

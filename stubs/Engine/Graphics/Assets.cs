@@ -1,7 +1,6 @@
 // Part of the engine stand-in (a stand-in, not the engine): fresh assets for prefab JSON
-// {"new": "Material"|"Texture2D"|"Mesh"|"Sprite"|"AnimationClip", ...} — blank placeholders unless the spec
-// gives "name", "size": [w, h], "format", "vertices": [[x, y, z], ...], "triangles": [...], "pixelsPerUnit",
-// "length" (seconds) or "shader".
+// {"new": "Material"|"Texture2D"|"Mesh"|"AnimationClip", ...} — blank placeholders unless the spec
+// gives "name", "vertices": [[x, y, z], ...], "triangles": [...] or "length" (seconds).
 using System;
 using System.Linq;
 using System.Text.Json;
@@ -15,17 +14,12 @@ namespace StandIn
 		{
 			string S(string key) => spec.ValueKind == JsonValueKind.Object && spec.TryGetProperty(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
 			JsonElement? P(string key) => spec.ValueKind == JsonValueKind.Object && spec.TryGetProperty(key, out var v) ? v : (JsonElement?)null;
-			var size = P("size")?.EnumerateArray().Select(e => e.GetInt32()).ToArray() ?? new[] { 4, 4 };
 			UnityEngine.Object o;
 			switch (kind)
 			{
-				case "Material": o = new Material(Shader.Find(S("shader") ?? "Standard")); break;
+				case "Material": o = new Material(Shader.Find("Standard")); break;
 				case "Texture2D":
-					o = new Texture2D(size[0], size[1], S("format") != null ? Enum.Parse<TextureFormat>(S("format")) : TextureFormat.RGBA32, false);
-					break;
-				case "Sprite":
-					var tex = new Texture2D(size[0], size[1], TextureFormat.RGBA32, false);
-					o = Sprite.Create(tex, new Rect(0, 0, size[0], size[1]), new Vector2(0.5f, 0.5f), P("pixelsPerUnit")?.GetSingle() ?? 100f);
+					o = new Texture2D(4, 4, TextureFormat.RGBA32, false);
 					break;
 				case "Mesh":
 					var mesh = new Mesh();

@@ -1,31 +1,20 @@
 // Part of the engine stand-in (a stand-in, not the engine): Camera (orthographic projection only; Render
 // draws nothing), Ray, RaycastHit, Collider/MeshCollider and Physics.SphereCastAll over mesh colliders.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
-		public bool allowHDR, allowMSAA;
 
 		/// <summary>The first enabled camera tagged MainCamera in the live scenes.</summary>
 		public static Camera main => StandIn.Player.Roots.SelectMany(r => r.GetComponentsInChildren<Camera>())
 			.FirstOrDefault(c => c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
-		public static Camera[] allCameras => StandIn.Player.Roots.SelectMany(r => r.GetComponentsInChildren<Camera>()).Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
 
 		public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
 		public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
@@ -49,10 +38,6 @@ namespace UnityEngine
 			return new Vector3((Vector3.Dot(d, t.right) / w + 1f) * 0.5f * pixelWidth, (Vector3.Dot(d, t.up) / h + 1f) * 0.5f * pixelHeight, Vector3.Dot(d, t.forward));
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z)); }
-		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
-		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward); }
 	}
 
@@ -62,37 +47,27 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
 		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
-		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
-		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
-		public override Bounds bounds => Renderer.WorldBounds(transform, sharedMesh != null ? sharedMesh.bounds : new Bounds());
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		/// <summary>Mesh colliders whose mesh (in world space) the ray's line crosses within maxDistance, nearest first.
 		/// The radius is not used: a hit is the line passing inside a triangle.</summary>
@@ -107,11 +82,6 @@ namespace UnityEngine
 					if (hit.HasValue) hits.Add(hit.Value);
 				}
 			return hits.OrderBy(h => h.distance).ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return SphereCastAll(ray, 0f, maxDistance, layerMask);
 		}
 
 		static RaycastHit? Cast(MeshCollider c, Ray ray, float maxDistance)
@@ -134,7 +104,7 @@ namespace UnityEngine
 				if (vv < 0f || u + vv > 1f) continue;
 				float dist = Vector3.Dot(e2, q) / det;
 				if (dist < 0f || dist > maxDistance || (best.HasValue && best.Value.distance <= dist)) continue;
-				best = new RaycastHit { collider = c, point = ray.GetPoint(dist), normal = Vector3.Cross(e1, e2).normalized, distance = dist };
+				best = new RaycastHit { collider = c, distance = dist };
 			}
 			return best;
 		}

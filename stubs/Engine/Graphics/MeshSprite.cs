@@ -1,31 +1,18 @@
 // Part of the engine stand-in (a stand-in, not the engine): Mesh (plain vertex/triangle data with bounds),
 // MeshFilter, Renderer/MeshRenderer/SpriteRenderer (nothing is drawn) and Sprite.
-using System;
-
 namespace UnityEngine
 {
 	public class Mesh : Object
 	{
 		Vector3[] m_Vertices = new Vector3[0];
 		int[] m_Triangles = new int[0];
-		Vector2[] m_UV = new Vector2[0];
-		Vector3[] m_Normals = new Vector3[0];
 		Color[] m_Colors = new Color[0];
 		public Bounds bounds;
 
 		public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set { m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); RecalculateBounds(); } }
 		public int[] triangles { get => (int[])m_Triangles.Clone(); set { m_Triangles = (int[])(value ?? new int[0]).Clone(); RecalculateBounds(); } }
-		public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set => m_UV = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-		public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone(); }
 		public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = (Color[])(value ?? new Color[0]).Clone(); }
 		public int vertexCount => m_Vertices.Length;
-		public int subMeshCount => 1;
-
-		public void SetTriangles(int[] triangles, int submesh) { this.triangles = triangles; }
-		public int[] GetTriangles(int submesh) { return triangles; }
-		public void RecalculateNormals() { }
-		public void RecalculateTangents() { }
-		public void UploadMeshData(bool markNoLongerReadable) { }
 
 		public void RecalculateBounds()
 		{
@@ -35,16 +22,15 @@ namespace UnityEngine
 			bounds = new Bounds((min + max) * 0.5f, max - min);
 		}
 
-		public void Clear() { Clear(true); }
-		public void Clear(bool keepVertexLayout)
+		public void Clear()
 		{
-			m_Vertices = new Vector3[0]; m_Triangles = new int[0]; m_UV = new Vector2[0]; m_Normals = new Vector3[0]; m_Colors = new Color[0];
+			m_Vertices = new Vector3[0]; m_Triangles = new int[0]; m_Colors = new Color[0];
 			bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
 		internal Mesh Copy()
 		{
-			return new Mesh { name = name, m_Vertices = m_Vertices, m_Triangles = m_Triangles, m_UV = m_UV, m_Normals = m_Normals, m_Colors = m_Colors, bounds = bounds };
+			return new Mesh { name = name, m_Vertices = m_Vertices, m_Triangles = m_Triangles, m_Colors = m_Colors, bounds = bounds };
 		}
 	}
 
@@ -69,9 +55,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public int sortingLayerID;
 		bool m_OwnMaterial;
 
 		/// <summary>As in Unity: the first read gives this renderer its own copy of the shared material.</summary>
@@ -84,9 +67,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; m_OwnMaterial = true; }
 		}
-		public Material[] materials { get => new[] { material }; set => material = value != null && value.Length > 0 ? value[0] : null; }
-		public Material[] sharedMaterials { get => new[] { sharedMaterial }; set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
 		/// <summary>Local bounds through the transform (position, rotation, scale) as an axis-aligned world box.</summary>
@@ -114,8 +94,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
-		public bool flipX, flipY;
 		public override Bounds bounds => sprite != null ? WorldBounds(transform, sprite.bounds) : base.bounds;
 	}
 
@@ -126,7 +104,6 @@ namespace UnityEngine
 		/// <summary>Pivot in pixels from the rect's bottom-left corner.</summary>
 		public Vector2 pivot;
 		public float pixelsPerUnit = 100f;
-		public Rect textureRect => rect;
 		public Bounds bounds => new Bounds(new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit, 0f),
 			new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0.2f));
 

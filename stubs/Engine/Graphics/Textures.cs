@@ -8,20 +8,11 @@ namespace UnityEngine
 {
 	public class UnityException : Exception
 	{
-		public UnityException() { }
 		public UnityException(string message) : base(message) { }
-		public UnityException(string message, Exception inner) : base(message, inner) { }
 	}
 
-	public enum TextureFormat
-	{
-		Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14,
-		RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
-		ETC_RGB4 = 34, EAC_R = 41, EAC_RG = 43, ETC2_RGB = 45, ETC2_RGBA1 = 46, ETC2_RGBA8 = 47, RG16 = 62, R8 = 63
-	}
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, R8 = 16, RGB565 = 4, ARGB4444 = 5, DefaultHDR = 9 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ETC2_RGB = 45 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
 	{
@@ -29,9 +20,6 @@ namespace UnityEngine
 		public virtual int width { get => m_Width; set => m_Width = value; }
 		public virtual int height { get => m_Height; set => m_Height = value; }
 		public TextureWrapMode wrapMode;
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public int anisoLevel = 1;
-		public float mipMapBias;
 		internal byte[] m_Data;
 	}
 
@@ -41,8 +29,7 @@ namespace UnityEngine
 		public int mipmapCount { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
-		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
 		{
 			m_Width = width; m_Height = height; format = textureFormat;
 			mipmapCount = mipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
@@ -54,14 +41,9 @@ namespace UnityEngine
 		{
 			switch (f)
 			{
-				case TextureFormat.Alpha8: case TextureFormat.R8: return 1;
-				case TextureFormat.ARGB4444: case TextureFormat.RGB565: case TextureFormat.R16: case TextureFormat.RGBA4444: case TextureFormat.RHalf: case TextureFormat.RG16: return 2;
 				case TextureFormat.RGB24: return 3;
-				case TextureFormat.RGBA32: case TextureFormat.ARGB32: case TextureFormat.BGRA32: case TextureFormat.RGHalf: case TextureFormat.RFloat: return 4;
-				case TextureFormat.RGBAHalf: case TextureFormat.RGFloat: return 8;
-				case TextureFormat.RGBAFloat: return 16;
-				case TextureFormat.DXT5: case TextureFormat.ETC2_RGBA8: case TextureFormat.EAC_RG: return -16;
-				default: return -8; // DXT1, ETC_RGB4, ETC2_RGB, ETC2_RGBA1, EAC_R: 4 bits a pixel
+				case TextureFormat.RGBA32: return 4;
+				default: return -8; // ETC2_RGB: 4 bits a pixel
 			}
 		}
 
@@ -85,13 +67,12 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
 		/// <summary>Copies pixels from RenderTexture.active (the screen, which is blank here, when none) into this texture.</summary>
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
 		{
 			int b = Bpp(format);
-			if (b != 3 && b != 4 && format != TextureFormat.Alpha8 && format != TextureFormat.R8) { Debug.LogError("Unsupported texture format - needs to be ARGB32, RGBA32, RGB24, Alpha8 or one of float formats"); return; }
+			if (b != 3 && b != 4) { Debug.LogError("Unsupported texture format - needs to be ARGB32, RGBA32, RGB24, Alpha8 or one of float formats"); return; }
 			var rt = RenderTexture.active;
 			for (int y = 0; y < (int)source.height; y++)
 				for (int x = 0; x < (int)source.width; x++)
@@ -110,10 +91,6 @@ namespace UnityEngine
 			{
 				case TextureFormat.RGB24: m_Data[i] = c.r; m_Data[i + 1] = c.g; m_Data[i + 2] = c.b; break;
 				case TextureFormat.RGBA32: m_Data[i] = c.r; m_Data[i + 1] = c.g; m_Data[i + 2] = c.b; m_Data[i + 3] = c.a; break;
-				case TextureFormat.ARGB32: m_Data[i] = c.a; m_Data[i + 1] = c.r; m_Data[i + 2] = c.g; m_Data[i + 3] = c.b; break;
-				case TextureFormat.BGRA32: m_Data[i] = c.b; m_Data[i + 1] = c.g; m_Data[i + 2] = c.r; m_Data[i + 3] = c.a; break;
-				case TextureFormat.Alpha8: m_Data[i] = c.a; break;
-				case TextureFormat.R8: m_Data[i] = c.r; break;
 			}
 		}
 
@@ -124,9 +101,6 @@ namespace UnityEngine
 			{
 				case TextureFormat.RGB24: return new Color32(m_Data[i], m_Data[i + 1], m_Data[i + 2], 255);
 				case TextureFormat.RGBA32: return new Color32(m_Data[i], m_Data[i + 1], m_Data[i + 2], m_Data[i + 3]);
-				case TextureFormat.ARGB32: return new Color32(m_Data[i + 1], m_Data[i + 2], m_Data[i + 3], m_Data[i]);
-				case TextureFormat.BGRA32: return new Color32(m_Data[i + 2], m_Data[i + 1], m_Data[i], m_Data[i + 3]);
-				case TextureFormat.Alpha8: return new Color32(255, 255, 255, m_Data[i]);
 				default: return new Color32(m_Data[i], m_Data[i], m_Data[i], 255);
 			}
 		}
@@ -135,7 +109,7 @@ namespace UnityEngine
 		public byte[] EncodeToPNG()
 		{
 			int b = Bpp(format);
-			if (b != 3 && b != 4 && b != 1) { Debug.LogError("Unable to encode texture in format " + format); return null; }
+			if (b != 3 && b != 4) { Debug.LogError("Unable to encode texture in format " + format); return null; }
 			var raw = new byte[m_Height * (m_Width * 4 + 1)];
 			for (int y = 0; y < m_Height; y++)
 				for (int x = 0; x < m_Width; x++)
@@ -174,23 +148,13 @@ namespace UnityEngine
 		}
 	}
 
-	public static class ImageConversion
-	{
-		public static byte[] EncodeToPNG(this Texture2D tex) { return tex.EncodeToPNG(); }
-		public static byte[] EncodeToJPG(this Texture2D tex, int quality = 75) { return tex.EncodeToJPG(quality); }
-	}
-
 	/// <summary>A render target: an RGBA byte buffer that nothing renders into (it stays clear).</summary>
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-		public int depth;
-		public RenderTextureFormat format;
 		public int antiAliasing = 1;
-		public bool useMipMap, autoGenerateMips = true;
 
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { m_Width = width; m_Height = height; this.depth = depth; this.format = format; }
+		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
 
 		internal Color32 Pixel(int x, int y)
 		{
@@ -198,16 +162,5 @@ namespace UnityEngine
 			int i = (y * m_Width + x) * 4;
 			return new Color32(m_Data[i], m_Data[i + 1], m_Data[i + 2], m_Data[i + 3]);
 		}
-
-		public bool Create() { return true; }
-		public bool IsCreated() { return true; }
-		public void Release() { m_Data = null; }
-		public void DiscardContents() { }
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-		{
-			return new RenderTexture(width, height, depthBuffer, format);
-		}
-		public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
 	}
 }

@@ -61,9 +61,7 @@ namespace UnityEngine.Networking
 		public int timeout { get; set; }   // seconds; 0 = none
 		public UploadHandler uploadHandler { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
-		public bool isDone => m_Result != null;
 		public long responseCode => m_Result?.code ?? 0;
-		public string error => m_Result?.error;
 		public bool isNetworkError => m_Result != null && m_Result.code == 0 && m_Result.error != null;
 		public bool isHttpError => responseCode >= 400;
 

@@ -43,7 +43,6 @@ namespace StandIn
 		public static void AddScene(string name, int buildIndex, Action build) => UnityEngine.SceneManagement.SceneManager.Add(name, buildIndex, build);
 
 		public static bool IsMainThread => s_MainThread == null || Thread.CurrentThread == s_MainThread;
-		public static bool InFrame { get; private set; }
 
 		static partial void DeliverInput();
 		static partial void AfterGui();
@@ -53,7 +52,6 @@ namespace StandIn
 		// ---- registry ----
 		internal static void AddRoot(GameObject go) { if (!s_Roots.Contains(go)) s_Roots.Add(go); }
 		internal static void RemoveRoot(GameObject go) => s_Roots.Remove(go);
-		internal static int RootIndex(GameObject go) => s_Roots.IndexOf(go);
 		internal static void SetRootIndex(GameObject go, int index)
 		{
 			if (!s_Roots.Remove(go)) return;
@@ -122,7 +120,6 @@ namespace StandIn
 
 		public static void Broadcast(string method, object arg)
 		{
-			if (method == "OnApplicationFocus" && arg is bool f) Application.RaiseFocus(f);
 			foreach (var mb in s_Behaviours.ToArray())
 				if (!mb.m_Destroyed && mb.gameObject.IsLive) Messages.Send(mb, method, arg);
 		}
@@ -201,7 +198,6 @@ namespace StandIn
 		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
 			=> s_Invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
 		internal static void CancelInvoke(MonoBehaviour owner, string method) => s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-		internal static bool IsInvoking(MonoBehaviour owner, string method) => s_Invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
 
 		static void RunInvokes()
 		{
@@ -237,13 +233,12 @@ namespace StandIn
 			s_MainThread = Thread.CurrentThread;
 			var prev = SynchronizationContext.Current;
 			SynchronizationContext.SetSynchronizationContext(s_Context);
-			InFrame = true;
 			try
 			{
 				double now = Clock.Elapsed.TotalSeconds;
 				float dt = s_LastFrame < 0 ? 1f / FrameRate : (float)(now - s_LastFrame);
 				s_LastFrame = now;
-				Time.unscaledDeltaTime = dt; Time.unscaledTime += dt;
+				Time.unscaledTime += dt;
 				Time.deltaTime = dt * Time.timeScale; Time.time += Time.deltaTime;
 				Time.frameCount++;
 
@@ -273,7 +268,6 @@ namespace StandIn
 			}
 			finally
 			{
-				InFrame = false;
 				SynchronizationContext.SetSynchronizationContext(prev);
 			}
 		}

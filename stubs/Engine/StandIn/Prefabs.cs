@@ -17,18 +17,6 @@ namespace StandIn
 		// A new empty asset root; children parented under it are assets too.
 		public static GameObject NewAsset(string name) => new GameObject(name, true);
 
-		public static GameObject Load(string json)
-		{
-			using var doc = JsonDocument.Parse(json);
-			return LoadGameObject(doc.RootElement);
-		}
-
-		public static ScriptableObject LoadScriptable(string json)
-		{
-			using var doc = JsonDocument.Parse(json);
-			return (ScriptableObject)LoadAsset(doc.RootElement);
-		}
-
 		// A Resources/AssetBundle file: a prefab, a ScriptableObject {"type","fields"} or a fresh asset {"new": kind}.
 		internal static Object LoadAsset(JsonElement e)
 		{

@@ -1,5 +1,5 @@
 // Part of the engine stand-in (a stand-in, not the engine): UnityEngine.EventSystems — the event
-// system object, pointer event data and handler interfaces. Delivery is in Input/InputDelivery.cs.
+// system object, pointer event data and handler interfaces. Delivery is in Input/HostInput.cs.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -8,18 +8,15 @@ namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
 		protected virtual void OnEnable() { }
 		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
-		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 
 	public class EventSystem : UIBehaviour
 	{
 		static readonly List<EventSystem> s_Enabled = new List<EventSystem>();
-		GameObject m_Selected;
 
 		/// <summary>The last enabled event system (null when none is enabled).</summary>
 		public static EventSystem current
@@ -30,11 +27,7 @@ namespace UnityEngine.EventSystems
 					if (s_Enabled[i] != null && s_Enabled[i].isActiveAndEnabled) return s_Enabled[i];
 				return null;
 			}
-			set { if (value != null) { s_Enabled.Remove(value); s_Enabled.Add(value); } }
 		}
-
-		public GameObject currentSelectedGameObject => m_Selected;
-		public void SetSelectedGameObject(GameObject selected) { m_Selected = selected; }
 
 		protected override void OnEnable() { s_Enabled.Remove(this); s_Enabled.Add(this); }
 		protected override void OnDisable() { s_Enabled.Remove(this); }
@@ -43,17 +36,12 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		protected EventSystem m_EventSystem;
-		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-		public void Reset() { used = false; }
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-		public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
+		public enum InputButton { Left = 0 }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public int pointerId;
@@ -65,18 +53,13 @@ namespace UnityEngine.EventSystems
 		public int clickCount;
 		public bool dragging;
 		public bool eligibleForClick;
-		public Vector2 scrollDelta;
 		public GameObject pointerEnter;
 		public GameObject pointerPress;
 		public GameObject rawPointerPress;
 		public GameObject pointerDrag;
-		public GameObject lastPress;
-		public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
 	}
 
 	public interface IEventSystemHandler { }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
@@ -84,12 +67,11 @@ namespace UnityEngine.EventSystems
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
 
-	public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16 }
+	public enum EventTriggerType { PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, BeginDrag = 13, EndDrag = 14 }
 
-	/// <summary>Inspector-wired pointer callbacks (pointer enter/exit/down/up/click and drags).</summary>
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	/// <summary>Inspector-wired pointer callbacks (pointer down/up/click and drags).</summary>
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		[Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
 		[Serializable] public class Entry { public EventTriggerType eventID = EventTriggerType.PointerClick; public TriggerEvent callback = new TriggerEvent(); }
@@ -100,8 +82,6 @@ namespace UnityEngine.EventSystems
 		{
 			foreach (var e in triggers.ToArray()) if (e.eventID == id && e.callback != null) e.callback.Invoke(data);
 		}
-		public virtual void OnPointerEnter(PointerEventData d) { Run(EventTriggerType.PointerEnter, d); }
-		public virtual void OnPointerExit(PointerEventData d) { Run(EventTriggerType.PointerExit, d); }
 		public virtual void OnPointerDown(PointerEventData d) { Run(EventTriggerType.PointerDown, d); }
 		public virtual void OnPointerUp(PointerEventData d) { Run(EventTriggerType.PointerUp, d); }
 		public virtual void OnPointerClick(PointerEventData d) { Run(EventTriggerType.PointerClick, d); }
