@@ -46,6 +46,8 @@ namespace Host
                         (Find("/MainManager") ?? throw new ArgumentException("no MainManager")).SendMessage("OnOpenWithUrl", string.Join(" ", a.Skip(1)));
                         return "";
                     case "message":
+                        // Only the messages the native side sends; any other method would pass the game's checks.
+                        if (a[1] is not ("OnLowMemoryMessage" or "Log" or "SetEscapeWindow")) return "message takes OnLowMemoryMessage, Log or SetEscapeWindow";
                         if (a.Count > 2) go.SendMessage(a[1], string.Join(" ", a.Skip(2)));
                         else go.SendMessage(a[1]);
                         return "";

@@ -40,21 +40,19 @@ public class LocalizationManager
     }
 
     /// <summary>
-    /// A lockit fresh from the server is saved locally and its version recorded.
+    /// A newer lockit fresh from the server is saved locally and its version recorded; when it can't
+    /// be had, the saved copy is shown and the version stays, so that it is asked for again.
     /// </summary>
     public async void Init()
     {
-        var fromServer = DataManager.Instance.IsNeedUpdateLocalization && GameConfig.Instance.ServerEnable;
-        var lockit = await DataManager.Instance.GetLockit(true);
+        var lockit = DataManager.Instance.IsNeedUpdateLocalization && GameConfig.Instance.ServerEnable
+            ? await Object.FindObjectOfType<ServerConnector>().GetLockit() : null;
         if (lockit != null)
         {
-            m_lockit = lockit;
-            if (fromServer)
-            {
-                await Serializer.SaveToFileAsync(AppPathsConfig.DownloadsPath + AppPathsConfig.LockitFile, lockit);
-                AppData.VersionLocalization = DataManager.Instance.VersionLocalization;
-            }
+            await Serializer.SaveToFileAsync(AppPathsConfig.DownloadsPath + AppPathsConfig.LockitFile, lockit);
+            AppData.VersionLocalization = DataManager.Instance.VersionLocalization;
         }
+        m_lockit = lockit ?? await DataManager.Instance.GetLockit(false) ?? m_lockit;
         Initialized = true;
     }
 

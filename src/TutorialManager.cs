@@ -241,6 +241,13 @@ public class TutorialManager : MonoBehaviour
         StartCoroutine(MovePolySetAnimated());
     }
 
+    private void OnDestroy()
+    {
+        // MainManager outlives the tutorial scene.
+        if (MainManager.Instance != null)
+            MainManager.Instance.ChangeAplicationPauseState -= ApplicationPause;
+    }
+
     private void ApplicationPause(bool pause)
     {
         if (pause)

@@ -255,6 +255,7 @@ public class WorkData
     private async Task TryLoadAssetImage()
     {
         m_assetBundleMain = await ImageInfo.GetAssetBundle();
+        if (m_assetBundleMain == null) return;
 
         // Only the first asset in the bundle is used as the prefab.
         var loadAssetRequest = m_assetBundleMain.LoadAssetAsync<GameObject>(m_assetBundleMain.GetAllAssetNames()[0]);

@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
-/// The game camera: pinch to zoom between the starting size and m_maxZoom times closer, drag to pan
-/// within the model bounds.
+/// The game camera: pinch to zoom between the starting size and m_maxZoom times closer, drag over the
+/// picture's free area to pan within the model bounds.
 /// </summary>
 public class ZoomCamera : MonoBehaviour
 {
@@ -29,6 +29,7 @@ public class ZoomCamera : MonoBehaviour
     private Vector2 m_modelCenter;
     private Vector2 m_modelSize;
     private bool m_slowMoving;
+    private Rect m_freeArea;
 
     public Camera CameraPtr { get; private set; }
 
@@ -52,6 +53,10 @@ public class ZoomCamera : MonoBehaviour
     {
         m_startSize = CameraPtr.orthographicSize;
         m_startPosition = transform.position;
+        // The free area on screen at the starting view: a one-finger drag pans only over it.
+        var leftTop = CameraPtr.WorldToScreenPoint(BoxBounds.m_leftTop.position);
+        var rightBottom = CameraPtr.WorldToScreenPoint(BoxBounds.m_rightBottom.position);
+        m_freeArea = Rect.MinMaxRect(leftTop.x, rightBottom.y, rightBottom.x, leftTop.y);
     }
 
     public void SetModelBounds(Vector2 center, Vector2 size)
@@ -101,7 +106,7 @@ public class ZoomCamera : MonoBehaviour
                 SetSize(CameraPtr.orthographicSize * lastDistance / distance);
             }
         }
-        else
+        else if (m_freeArea.Contains(touches[0].position))
         {
             var move = CameraPtr.ScreenToWorldPoint(touches[0].position - touches[0].deltaPosition) - CameraPtr.ScreenToWorldPoint(touches[0].position);
             transform.position += new Vector3(move.x, move.y, 0);

@@ -128,6 +128,9 @@ namespace Tests
             Open(run, Free2);
             Assert.Equal(2, Find("/Game/Content/Bottom/Symbols/Pages").transform.childCount);
             Assert.Equal(2, Find("/Game/Content/Bottom/Points").transform.childCount);
+            var at = Camera.main.transform.position;
+            run.Do("drag /Game/Content/Bottom/Symbols 900 300 700 300", () => !HostInput.Pending);
+            Assert.Equal((true, at), (((RectTransform)Find("/Game/Content/Bottom/Symbols/Pages").transform).anchoredPosition.x < 0, Camera.main.transform.position));
             Tap(run, -1);
             Until(() => Saved("free2")?.History.Count == 1);
             Assert.NotEmpty(Directory.GetFiles(run.Data, "free2.asi1", SearchOption.AllDirectories));

@@ -30,7 +30,11 @@ namespace Tests
         [Fact]
         public void TabsSwitchPagesTilesShowBadgesAndHideCompletedLeavesTheLibrary()
         {
+            var device = CultureInfo.CurrentUICulture;
+            CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
             using var run = new GameRun();
+            CultureInfo.CurrentUICulture = device;
+            Assert.Equal("Neu", GameRun.Find<UnityEngine.UI.Text>("/Menu/Pages/Library/Tabs/New/Label").text);
             Assert.True(Shows(Tile("Library/New", "premium1"), "Premium"));
             Assert.True(Shows(Tile("Library/New", "embedded_tutorial"), "Completed"));
             Assert.False(Shows(Tile("Library/New", "free1"), "Premium") || Shows(Tile("Library/New", "free1"), "Completed"));
@@ -73,9 +77,11 @@ namespace Tests
                 File.WriteAllText(r + "/servers", "{\"data\": [\"https://tracker.example/mirror/\"]}");
                 Directory.CreateDirectory(r + "/mirror");
                 File.Move(r + "/images", r + "/mirror/images");
-                File.WriteAllText(r + "/localization", File.ReadAllText(r + "/localization").Replace("Go Premium", "Served heading"));
+                File.Move(r + "/localization", r + "/mended");
+                File.WriteAllText(r + "/localization", "not JSON");
             });
             using var first = new GameRun(root: root);
+            File.WriteAllText(root + "/localization", File.ReadAllText(root + "/mended").Replace("Go Premium", "Served heading"));
             Assert.NotNull(DataManager.Instance.GetImageInfo("free1"));
             Assert.NotNull(Await(DataManager.Instance.GetNumberModel("free1", "pictures/free1.asn")));
             Assert.NotNull(Await(DataManager.Instance.GetAssetImage("free1", "pictures/free1.android.asc")));
@@ -98,6 +104,15 @@ namespace Tests
             using var third = new GameRun(root: root, data: first.Data);
             Assert.NotNull(DataManager.Instance.GetImageInfo("free3"));
             Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void APictureWhoseFilesCantBeHadGivesInputBack()
+        {
+            using var run = new GameRun(root: Root(r => File.Delete(r + "/pictures/free1.android.asc")));
+            StandIn.HostInput.Click(Tile("Library/New", "free1").gameObject);
+            GameRun.Until(() => run.Printed.Contains("Fail to load"));
+            run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
         }
 
         [Theory]

@@ -181,7 +181,8 @@ namespace Tests
                 run.Do("focus true");
             }
             step.SetValue(Tutorial, 7);
-            run.Do("message /Tutorial StopTutorial", () => InMenu && SceneTools.ActiveScene == BuildScene.Menu);
+            Tutorial.StopTutorial();
+            GameRun.Until(() => InMenu && SceneTools.ActiveScene == BuildScene.Menu);
             Assert.Equal("Event tutorial_play4Screen_action action=close", Last());
         }
 
@@ -198,6 +199,8 @@ namespace Tests
             run.Do("click /Tutorial/Canvas/Stop", () => InMenu && SceneTools.ActiveScene == BuildScene.Menu);
             Assert.Contains("Event tutorial_play1Screen_action action=close", run.Printed);
             Assert.Null(Tutorial);
+            run.Do("focus false");
+            Assert.Equal(1, Regex.Matches(run.Printed, "tutorial_play1Screen_action").Count);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Host
             var pair = PairPrefab();
 
             var library = Page(pages, "Library");
-            var (libraryTabs, newList, popularList) = Lists(library, pair, ("New", "New", ModelsScroll.Types.New), ("Popular", "Popular", ModelsScroll.Types.Popular));
+            var (libraryTabs, newList, popularList) = Lists(library, pair, ("New", LocalizeKeys.library_tab_new, ModelsScroll.Types.New), ("Popular", LocalizeKeys.library_tab_popular, ModelsScroll.Types.Popular));
             var works = Page(pages, "MyWorks");
             var (worksTabs, myWorksList, progressList) = Lists(works, pair, ("MyWorks", "My Works", ModelsScroll.Types.MyWorks), ("InProgress", "In Progress", ModelsScroll.Types.InProgress));
             More(Page(pages, "More"), menuRect);
@@ -55,8 +55,8 @@ namespace Host
 
         static Text Label(GameObject parent, string name, string text) => Add<Text>(Obj(name, parent), ("text", text));
 
-        /// <summary>A row of tab toggles (each with its label) under a TabToggles; the first is on.</summary>
-        static TabToggles TabRow(GameObject row, params (string name, string label)[] items)
+        /// <summary>A row of tab toggles (each with its label: a fixed text, or a LocalizeKeys the lockit gives) under a TabToggles; the first is on.</summary>
+        static TabToggles TabRow(GameObject row, params (string name, object label)[] items)
         {
             var toggles = new Toggle[items.Length];
             for (int i = 0; i < items.Length; i++)
@@ -64,14 +64,15 @@ namespace Host
                 var go = Obj(items[i].name, row);
                 Size(go, 1080f / items.Length, 150, (i + 0.5f) * 1080f / items.Length - 540, 0);
                 toggles[i] = Add<Toggle>(go, ("isOn", i == 0));
-                Label(go, "Label", items[i].label);
+                if (items[i].label is LocalizeKeys key) Text("Label", go.transform, 1080f / items.Length, 150, 0, 0, key);
+                else Label(go, "Label", (string)items[i].label);
             }
             return Add<TabToggles>(row, ("m_toggles", toggles));
         }
 
         /// <summary>A page's two lists under their own tab row: each tab's toggle shows its list.</summary>
         static (TabToggles, ModelsScroll, ModelsScroll) Lists(GameObject page, PairUI pair,
-            (string name, string label, ModelsScroll.Types type) first, (string name, string label, ModelsScroll.Types type) second)
+            (string name, object label, ModelsScroll.Types type) first, (string name, object label, ModelsScroll.Types type) second)
         {
             var row = Obj("Tabs", page);
             Size(row, 1080, 120, 0, 750);
@@ -151,19 +152,19 @@ namespace Host
         static void More(GameObject more, RectTransform limit)
         {
             Add<MaxLimitWidthRectTransform>(more, ("limitTransform", limit));
-            Toggle Setting(string name, string label, float y)
+            Toggle Setting(string name, LocalizeKeys label, float y)
             {
                 var go = Obj(name, more);
                 Size(go, 1000, 120, 0, y);
-                Label(go, "Label", label);
+                Text("Label", go.transform, 1000, 120, 0, 0, label);
                 return Add<Toggle>(go);
             }
-            var hide = Setting("HideCompleted", "Hide completed", 600);
+            var hide = Setting("HideCompleted", LocalizeKeys.more_options_show_puzzles, 600);
             var sw = Obj("Switch", hide.gameObject);
             var switchToggle = Add<SwitchToggle>(sw, ("m_on", Add<Image>(Obj("On", sw)).gameObject), ("m_off", Add<Image>(Obj("Off", sw)).gameObject));
             Wiring.AddPersistent(hide.onValueChanged, switchToggle, "OnToggle");
-            var manager = Add<MoreSettingsManager>(more, ("showCompletedToggle", hide), ("soundToggle", Setting("Sound", "Sound", 460)),
-                ("musicToggle", Setting("Music", "Music", 320)), ("switchToggle", switchToggle));
+            var manager = Add<MoreSettingsManager>(more, ("showCompletedToggle", hide), ("soundToggle", Setting("Sound", LocalizeKeys.more_options_sounds, 460)),
+                ("musicToggle", Setting("Music", LocalizeKeys.more_options_music, 320)), ("switchToggle", switchToggle));
             float y = 160;
             foreach (var (name, label, method) in new[] { ("HowToPlay", "How to play", "Help_HowToPlay"), ("Support", "Support", "Help_Support"),
                 ("Share", "Share the app", "Help_ShareApp"), ("Restore", "Restore purchases", "Help_RestorePurchases"),

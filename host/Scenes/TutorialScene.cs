@@ -167,12 +167,5 @@ namespace Host
                 ("lines", new[] { (RectTransform)line.transform }),
                 ("centerPoint", centerPoint));
         }
-
-        static LanguagedText Text(string name, Transform parent, float width, float height, float x, float y, LocalizeKeys key)
-        {
-            var go = UI(name, parent, width, height, x, y);
-            Add<Text>(go);
-            return Add<LanguagedText>(go, ("m_key", key));
-        }
     }
 }

@@ -19,7 +19,9 @@ namespace UnityEngine
 		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		// Offline (no STANDIN_HOSTS) the device reports no internet; tests may set it.
+		public static NetworkReachability internetReachability = Reachability();
+		static NetworkReachability Reachability() => string.IsNullOrEmpty(Environment.GetEnvironmentVariable("STANDIN_HOSTS")) ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate = -1;
 
 		static string s_Data;
@@ -59,7 +61,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			logMessageReceived = null;
-			platform = RuntimePlatform.Android; internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			platform = RuntimePlatform.Android; internetReachability = Reachability();
 			targetFrameRate = -1; ReadDataPath();
 		}
 	}

@@ -148,6 +148,8 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 		public static Rect zero => new Rect(0, 0, 0, 0);
+		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+		public bool Contains(Vector2 point) => point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
 		public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
 		public float yMin { get => y; set { height += y - value; y = value; } }
 		public float yMax { get => y + height; set => height = value - y; }
