@@ -28,7 +28,7 @@ public static class EventManager
             premium_picture
         }
 
-        private static int s_page;
+        private static int m_page;
 
         public static void SetActiveScreen(Screen screen)
         {
@@ -37,13 +37,13 @@ public static class EventManager
 
         public static void SetActivePage(int page)
         {
-            s_page = page;
+            m_page = page;
             DDebug.Log("Screen page " + page);
         }
 
         public static void OnUpdateActiveScene()
         {
-            DDebug.Log("Screen " + SceneTools.ActiveScene + " page " + s_page);
+            DDebug.Log("Screen " + SceneTools.ActiveScene + " page " + m_page);
         }
     }
 }

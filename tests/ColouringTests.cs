@@ -20,14 +20,13 @@ namespace Tests
         static AssetImage Picture => GameManager.CurrentWorkData.AssetImageInstance;
         static LayerImageItem Region(int i) => Picture.GetImages()[i];
         static LayerSymbolItem Selected => (LayerSymbolItem)Field(GameManager.Instance, "m_currentSelectedSymbol");
-        static GameObject At(string path) => Host.Commands.Find(path);
         static GameObject Window(string name) => Find("/Windows/Container/" + name + "(Clone)");
         static WorkData Saved(string id) => MainManager.Instance.SavedWorksList.WorkOfImageId(id);
         static bool InMenu() => Find("/Menu") != null && Find("/Game") == null;
 
         static void Open(GameRun run, string tile)
         {
-            Until(() => At(tile + "/Waiter")?.activeSelf == false);
+            Until(() => Find(tile + "/Waiter")?.activeSelf == false);
             run.Do("click " + tile, () => GameManager.Instance != null && Selected != null, 20);
         }
 
@@ -107,24 +106,23 @@ namespace Tests
         {
             using var run = new GameRun();
             Open(run, Free2);
-            Assert.Equal(1.2f, At(Swatch + "[0]").transform.localScale.x);
+            Assert.Equal(1.2f, Find(Swatch + "[0]").transform.localScale.x);
             Tap(run, 228);
-            Assert.False(At(Swatch + "[0]/Done").activeSelf);
+            Assert.False(Find(Swatch + "[0]/Done").activeSelf);
             Assert.Equal("1", Selected.Key);
             run.Do($"click {Swatch}[2]", () => Selected.Key == "3");
-            Assert.Equal(1f, At(Swatch + "[0]").transform.localScale.x);
-            Assert.Equal(1.2f, At(Swatch + "[2]").transform.localScale.x);
+            Assert.Equal(1f, Find(Swatch + "[0]").transform.localScale.x);
+            Assert.Equal(1.2f, Find(Swatch + "[2]").transform.localScale.x);
             Tap(run, 644);
-            Assert.True(At(Swatch + "[2]/Done").activeSelf);
+            Assert.True(Find(Swatch + "[2]/Done").activeSelf);
             Assert.Equal("1", Selected.Key);
-            Assert.Equal(1.2f, At(Swatch + "[0]").transform.localScale.x);
+            Assert.Equal(1.2f, Find(Swatch + "[0]").transform.localScale.x);
         }
 
         [Fact]
         public void TwelveColoursTakeTwoPagesWithDotsAndEveryTenthTapSaves()
         {
-            var root = Squares(12);
-            using var run = new GameRun(root: root);
+            using var run = new GameRun(content: root => Squares(root, 12));
             Open(run, Free2);
             Assert.Equal(2, Find("/Game/Content/Bottom/Symbols/Pages").transform.childCount);
             Assert.Equal(2, Find("/Game/Content/Bottom/Points").transform.childCount);
@@ -139,7 +137,6 @@ namespace Tests
             Assert.Single(Saved("free2").History);
             Tap(run, -11);
             Until(() => Saved("free2").History.Count == 11);
-            Directory.Delete(root, true);
         }
 
         [Fact]
@@ -157,7 +154,7 @@ namespace Tests
             using var again = new GameRun(data: data);
             Open(again, Free2);
             Assert.Equal(new[] { false, true, true, false }, Picture.GetImages().Select(r => r.gameObject.activeSelf));
-            Assert.True(At(Swatch + "[0]/Done").activeSelf);
+            Assert.True(Find(Swatch + "[0]/Done").activeSelf);
             Assert.Equal("2", Selected.Key);
             Assert.Contains("status=continued", again.Printed);
         }
@@ -178,25 +175,13 @@ namespace Tests
             Assert.Equal(3, Saved("free2").History.Count);
         }
 
-        static void Copy(string from, string to)
-        {
-            foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                var file = Path.Combine(to, Path.GetRelativePath(from, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.Copy(f, file);
-            }
-        }
-
         static object Comp(string type, object fields = null) => new { type, fields = fields ?? new { } };
         static object Ref(string path) => new { @ref = path };
         static object Mesh(int s) => new { @new = "Mesh", vertices = new[] { new[] { -s, -s, 0 }, new[] { -s, s, 0 }, new[] { s, s, 0 }, new[] { s, -s, 0 } }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
 
-        /// <summary>A copy of the served content whose picture free2 is n (up to 16) squares, each of its own colour.</summary>
-        static string Squares(int n)
+        /// <summary>Makes the served content's picture free2 n (up to 16) squares, each of its own colour.</summary>
+        static void Squares(string root, int n)
         {
-            var root = Path.Combine(Path.GetTempPath(), "t6-" + Guid.NewGuid().ToString("N"));
-            Copy(Content, root);
             var ids = Enumerable.Range(0, n);
             var picture = new
             {
@@ -214,7 +199,6 @@ namespace Tests
             var numbers = new NumbersModel();
             foreach (var i in ids) numbers.Numbers[i] = new NumbersModel.NumberModel { Scale = 1 };
             using (var file = File.Create(Path.Combine(root, "pictures/free2.asn"))) new BinaryFormatter().Serialize(file, numbers);
-            return root;
         }
     }
 }

@@ -20,19 +20,23 @@ namespace Tests
     {
         public static readonly string Content = Path.Combine(AppContext.BaseDirectory, "content");
         public readonly string Data;
+        /// <summary>The content the run serves: a copy in its data folder when the run was given content to edit.</summary>
+        public readonly string Root;
         readonly ContentServer.Server m_server;
         public string Printed => m_log.ToString();
         readonly System.Text.StringBuilder m_log = new System.Text.StringBuilder();
 
-        public GameRun(bool online = true, string data = null, string scene = "Splash", string root = null)
+        public GameRun(bool online = true, string data = null, string scene = "Splash", string root = null, Action<string> content = null)
         {
             Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Data);
+            Root = root ?? Content;
+            if (content != null) content(Root = Copy(Content, Path.Combine(Data, "content")));
             Environment.SetEnvironmentVariable("STANDIN_DATA", Data);
             if (online)
             {
                 m_server = new ContentServer.Server();
-                var port = m_server.Start(0, root ?? Content);
+                var port = m_server.Start(0, Root);
                 Environment.SetEnvironmentVariable("STANDIN_HOSTS", $"api.studio.example=127.0.0.1:{port},tracker.example=127.0.0.1:{port}");
             }
             else Environment.SetEnvironmentVariable("STANDIN_HOSTS", null);
@@ -84,9 +88,24 @@ namespace Tests
 
         public static void Wait(float seconds) => Player.RunFor(seconds);
 
-        public static GameObject Find(string path) => Player.Find(path);
+        public static GameObject Find(string path) => Commands.Find(path);
 
-        public static T Find<T>(string path) where T : Component => Player.Find(path)?.GetComponent<T>();
+        public static T Find<T>(string path) where T : Component => Commands.Find(path)?.GetComponent<T>();
+
+        /// <summary>How many of the lines the device showed hold the text.</summary>
+        public static int Shown(string text) { lock (Device.Shown) return Device.Shown.Count(s => s.Contains(text)); }
+
+        /// <summary>Copies every file under from into the folder to; returns it.</summary>
+        public static string Copy(string from, string to)
+        {
+            foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var file = Path.Combine(to, Path.GetRelativePath(from, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.Copy(f, file);
+            }
+            return to;
+        }
 
         public static object Field(object target, string name) => SceneKit.Get(target, name);
 

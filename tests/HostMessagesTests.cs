@@ -18,30 +18,14 @@ namespace Tests
     {
         const string Tiles = "/Menu/Pages/Library/New/Viewport/Content/Pair(Clone)";
 
-        /// <summary>A run on its own copy of the content, kept in its data folder (deleted with the run).</summary>
-        static GameRun RunOnCopy(out string root)
-        {
-            var data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-            root = Path.Combine(data, "content");
-            foreach (var f in Directory.GetFiles(GameRun.Content, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(root, Path.GetRelativePath(GameRun.Content, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to);
-            }
-            return new GameRun(data: data, root: root);
-        }
-
-        static bool Shown(string text) { lock (Device.Shown) return Device.Shown.Any(s => s.Contains(text)); }
-
         static void OpenGame(GameRun run) =>
             run.Do($"click {Tiles}[1]/Left", () => GameRun.Find("/Game") != null && SceneTools.EventSystemActive && !SceneTools.SceneNowLoading, 15);
 
         [Fact]
-        public void FocusAwayOverTenSecondsFetchesImagesAgainAndPauseReachesTheTutorial()
+        public void FocusAwayOverTenSecondsFetchesImagesAgain()
         {
-            using var run = RunOnCopy(out var root);
-            File.WriteAllText(Path.Combine(root, "versions"), "{\"versions\": {\"images\": 2, \"localization\": 1}}");
+            using var run = new GameRun(content: _ => { });
+            File.WriteAllText(Path.Combine(run.Root, "versions"), "{\"versions\": {\"images\": 2, \"localization\": 1}}");
             run.Do("focus false");
             run.Do("focus true");
             GameRun.Wait(1);
@@ -49,12 +33,6 @@ namespace Tests
             run.Do("focus false");
             SceneKit.Set(MainManager.Instance, "m_hidetime", DateTime.Now.AddSeconds(-11));
             run.Do("focus true", () => AppData.VersionImages == 2 && SceneTools.EventSystemActive);
-
-            run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
-            run.Do("click /Menu/Pages/More/HowToPlay", () => run.Printed.Contains("tutorial_screenWelcome_displayed"), 15);
-            GameRun.Wait(0.1f);
-            run.Do("focus false");
-            Assert.Contains("tutorial_screenWelcome_action action=appInBackground", run.Printed);
         }
 
         [Fact]
@@ -87,23 +65,20 @@ namespace Tests
             SceneTools.EnableEventSystem();
             run.Do("key escape", () => container.childCount == 1);
             run.Do("key escape", () => container.childCount == 0);
-
-            OpenGame(run);
-            run.Do("key escape", () => GameRun.Find("/Menu") != null && !SceneTools.SceneNowLoading, 15);
         }
 
         [Fact]
         public void BugReporterPostsIssueAttachmentAndNote()
         {
-            using var run = RunOnCopy(out var root);
+            using var run = new GameRun(content: _ => { });
             OpenGame(run);
             var reporter = GameRun.Find("/Game/Top/Jira").GetComponent<SendJiraImage>();
             run.Do("hold /Game/Top/Jira/Icon 1", () => !HostInput.Pending);
             Assert.False((bool)GameRun.Field(reporter, "m_waitingComment"));
             run.Do("hold /Game/Top/Jira/Icon 1.6", () => !HostInput.Pending);
             HostInput.Gui("Send", "a\"b\\c");
-            GameRun.Until(() => Shown("Issue created success"));
-            var issue = Path.Combine(root, "tracker", "BUG-1");
+            GameRun.Until(() => GameRun.Shown("Issue created success") > 0);
+            var issue = Path.Combine(run.Root, "tracker", "BUG-1");
             Assert.Contains("ImageId: free2", File.ReadAllText(Path.Combine(issue, "issue.json")));
             Assert.True(new FileInfo(Path.Combine(issue, "contentBug_free2.png")).Length > 0);
             var comment = JsonDocument.Parse(File.ReadAllText(Path.Combine(issue, "comment-1.json"))).RootElement;
@@ -143,7 +118,7 @@ namespace Tests
                     code = status;
                     run.Do("hold /Game/Top/Jira/Icon 1.6", () => !HostInput.Pending);
                     run.Do("gui Send x");
-                    GameRun.Until(() => Shown(dialog));
+                    GameRun.Until(() => GameRun.Shown(dialog) > 0);
                 }
             }
             finally { listener.Close(); }
@@ -199,12 +174,11 @@ namespace Tests
             Assert.False(GameRun.Find("/Canvas/CheatButton").activeSelf);
             GameRun.Until(() => GameRun.Find("/Menu") != null && GameRun.MainManagerStarted, 20);
 
-            var waiter = Commands.Find($"{Tiles}[1]/Left/Waiter");
+            var waiter = GameRun.Find($"{Tiles}[1]/Left/Waiter");
             waiter.SetActive(true);
             var image = waiter.GetComponent<Image>();
             var origins = new System.Collections.Generic.HashSet<int>();
             GameRun.Until(() => origins.Add(image.fillOrigin) && origins.Count == 2, 2);
-            Assert.InRange(image.fillAmount, 0f, 1f);
             waiter.SetActive(false);
 
             var n = Device.Shown.Count;

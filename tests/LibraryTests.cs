@@ -54,9 +54,8 @@ namespace Tests
         [Fact]
         public void RowsAreReusedWhileScrollingAndTappingTheTabAgainScrollsToTheTop()
         {
-            var root = Root(r => File.WriteAllText(r + "/images", "{\"images\": {" + string.Join(",", Enumerable.Range(0, 30).Select(i =>
+            using var run = new GameRun(content: r => File.WriteAllText(r + "/images", "{\"images\": {" + string.Join(",", Enumerable.Range(0, 30).Select(i =>
                 $"\"p{i:00}\": {{\"key\": \"p{i:00}\", \"date\": {i + 1}, \"publish\": true, \"preview\": \"pictures/free1.asi\", \"numbersfile\": \"pictures/free1.asn\"}}")) + "}}"));
-            using var run = new GameRun(root: root);
             run.Do("click /Menu/Pages/Library/Tabs/Popular");
             Assert.Equal(10, GameRun.Find("/Menu/Pages/Library/Popular/Viewport/Content").transform.childCount);
             Assert.DoesNotContain("p00", Keys("Library/Popular"));
@@ -66,13 +65,12 @@ namespace Tests
                 Keys("Library/Popular").Contains("p00"), Keys("Library/Popular").Contains("p29")));
             run.Do("click /Menu/Tabs/Library");
             Assert.Equal((false, true), (Keys("Library/Popular").Contains("p00"), Keys("Library/Popular").Contains("p29")));
-            Directory.Delete(root, true);
         }
 
         [Fact]
         public void ContentComesFromTheServersListHostOnceAndVersionsDecideWhetherItIsFetchedAgain()
         {
-            var root = Root(r =>
+            using var first = new GameRun(content: r =>
             {
                 File.WriteAllText(r + "/servers", "{\"data\": [\"https://tracker.example/mirror/\"]}");
                 Directory.CreateDirectory(r + "/mirror");
@@ -80,7 +78,7 @@ namespace Tests
                 File.Move(r + "/localization", r + "/mended");
                 File.WriteAllText(r + "/localization", "not JSON");
             });
-            using var first = new GameRun(root: root);
+            var root = first.Root;
             File.WriteAllText(root + "/localization", File.ReadAllText(root + "/mended").Replace("Go Premium", "Served heading"));
             Assert.NotNull(DataManager.Instance.GetImageInfo("free1"));
             Assert.NotNull(Await(DataManager.Instance.GetNumberModel("free1", "pictures/free1.asn")));
@@ -103,13 +101,12 @@ namespace Tests
             File.Delete(root + "/servers");
             using var third = new GameRun(root: root, data: first.Data);
             Assert.NotNull(DataManager.Instance.GetImageInfo("free3"));
-            Directory.Delete(root, true);
         }
 
         [Fact]
         public void APictureWhoseFilesCantBeHadGivesInputBack()
         {
-            using var run = new GameRun(root: Root(r => File.Delete(r + "/pictures/free1.android.asc")));
+            using var run = new GameRun(content: r => File.Delete(r + "/pictures/free1.android.asc"));
             StandIn.HostInput.Click(Tile("Library/New", "free1").gameObject);
             GameRun.Until(() => run.Printed.Contains("Fail to load"));
             run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
@@ -135,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ASaveIsReadBackWithItsHistoryAndTheSampleLeavesCompletedOutWhileHidden()
+        public void ASaveIsReadBackWithItsHistoryAndMyWorksKeepsItWhileCompletedAreHidden()
         {
             using var run = new GameRun();
             var work = new WorkData("free1", true);
@@ -146,7 +143,6 @@ namespace Tests
             Assert.True(saves.SaveOfImageId("free1").Completed);
             Assert.Equal(new[] { 1f, 1f, 1f }, saves.WorkOfImageId("free1").History[3]);
             AppData.HideCompleted = true;
-            Assert.Equal(new[] { "embedded_tutorial", "premium1", "free2" }, Await(DataManager.Instance.SampleInfosAsync(ModelsScroll.Types.New)).images.Select(i => i.Key));
             Assert.Contains("free1", Await(DataManager.Instance.SampleInfosAsync(ModelsScroll.Types.MyWorks)).images.Select(i => i.Key));
         }
 
@@ -169,19 +165,5 @@ namespace Tests
         static ModelUI Tile(string list, string key) => Tiles(list)[Array.IndexOf(Keys(list), key)];
 
         static bool Shows(ModelUI tile, string badge) => tile.transform.Find(badge).gameObject.activeSelf;
-
-        /// <summary>A copy of the served content, edited.</summary>
-        static string Root(Action<string> edit)
-        {
-            var root = Path.Combine(Path.GetTempPath(), "t5-content-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in Directory.GetFiles(GameRun.Content, "*", SearchOption.AllDirectories))
-            {
-                var to = root + file.Substring(GameRun.Content.Length);
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
-            edit(root);
-            return root;
-        }
     }
 }

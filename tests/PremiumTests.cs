@@ -25,13 +25,7 @@ namespace Tests
 
         static void Click(GameRun run, string path, Func<bool> until, float seconds = 10) => run.Do($"click \"{path}\"", until, seconds);
 
-        static int Alerts(LocalizeKeys key)
-        {
-            var text = "alert] " + LocalizationManager.Instance.GetString(key);
-            lock (Device.Shown) return Device.Shown.FindAll(s => s.EndsWith(text)).Count;
-        }
-
-        static bool Alert(LocalizeKeys key) => Alerts(key) > 0;
+        static int Alerts(LocalizeKeys key) => Shown("alert] " + LocalizationManager.Instance.GetString(key));
 
         static bool Usable(string button) => Find<Button>(button)?.interactable == true;
 
@@ -53,11 +47,11 @@ namespace Tests
             OpenPremiumTile(run);
             var watch = Model + "/Simple/WatchVideo";
             Application.internetReachability = NetworkReachability.NotReachable;
-            Click(run, watch, () => Alert(LocalizeKeys.ads_video_not_loaded));
+            Click(run, watch, () => Alerts(LocalizeKeys.ads_video_not_loaded) > 0);
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Application.platform = RuntimePlatform.WindowsPlayer;   // off mobile nothing caches a video
             Click(run, watch, () => !Usable(watch) && Find(Model + "/Wait").activeSelf);
-            Until(() => Alert(LocalizeKeys.video_unavail), 5);
+            Until(() => Alerts(LocalizeKeys.video_unavail) > 0, 5);
             Assert.True(Usable(watch) && Find(Model + "/Simple").activeSelf);
             Application.platform = RuntimePlatform.Android;
             Click(run, Model + "/Simple/GetPremium", () => Find(Gp) != null);
@@ -90,7 +84,7 @@ namespace Tests
 
             // The first opening counts as the first-launch offer: an unpaid answer closes it.
             Click(run, Gp + Plans + "Year", () => Find<Toggle>(Gp + Plans + "Year").isOn);
-            Click(run, Gp + "/Buy", () => Alert(LocalizeKeys.purchase_unsuccessfull) && Find(Gp) == null);
+            Click(run, Gp + "/Buy", () => Alerts(LocalizeKeys.purchase_unsuccessfull) > 0 && Find(Gp) == null);
             Assert.Contains("sub_result sub_type=year, response=PaymentDeclined, placement=library", run.Printed);
 
             // Later openings stay open after an unpaid answer.
@@ -113,9 +107,9 @@ namespace Tests
             const string offer = "/Windows/Container/Get Premium(Clone)";
             Until(() => Usable(offer + "/Buy"), 30);
             Assert.Contains("sub_launch_3option_displayed", run.Printed);
-            Click(run, offer + "/Restore", () => Alert(LocalizeKeys.restore_alert));
+            Click(run, offer + "/Restore", () => Alerts(LocalizeKeys.restore_alert) > 0);
             Application.internetReachability = NetworkReachability.NotReachable;
-            Click(run, offer + "/Restore", () => Alert(LocalizeKeys.no_internet));
+            Click(run, offer + "/Restore", () => Alerts(LocalizeKeys.no_internet) > 0);
             Click(run, offer + "/Buy", () => Alerts(LocalizeKeys.no_internet) == 2 && Find(offer) == null);
             Assert.False(MyIAPManager.Subscibed);
         }

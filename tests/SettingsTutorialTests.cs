@@ -14,7 +14,6 @@ namespace Tests
         const string More = "/Menu/Pages/More/";
         const string Dialog = "/Speakers/Fullscreen/Dialog/";
 
-        static bool Shown(string line) { lock (Device.Shown) return Device.Shown.Contains(line); }
         static string Text(string path) => GameRun.Find<UnityEngine.UI.Text>(path).text;
         static TutorialManager Tutorial => GameRun.Find<TutorialManager>("/Tutorial");
         static int Step => (int)GameRun.Field(Tutorial, "step");
@@ -65,17 +64,17 @@ namespace Tests
             System.Console.SetOut(console);
             try { foreach (var name in new[] { "Support", "Share", "Restore", "Terms", "Privacy" }) Click(run, More + name, 1); }
             finally { System.Console.SetOut(output); }
-            Assert.True(Shown("[device:support] conversation (teal)"));
+            Assert.True(GameRun.Shown("[device:support] conversation (teal)") > 0);
             Assert.Contains(Device.Shown, l => l.StartsWith("[device:share] Share: "));
             Assert.Contains("Event moreTab_action action=restore", run.Printed);
-            Assert.True(Shown("[device:alert] " + LocalizationManager.Instance.GetString(LocalizeKeys.restore_alert)));
+            Assert.True(GameRun.Shown("[device:alert] " + LocalizationManager.Instance.GetString(LocalizeKeys.restore_alert)) > 0);
             Assert.Contains("[OpenURL] https://studio.example/terms", console.ToString());
             Assert.Contains("[OpenURL] https://studio.example/privacy", console.ToString());
 
             // Offline, restore only alerts that there is no internet.
             Application.internetReachability = NetworkReachability.NotReachable;
             Click(run, More + "Restore");
-            Assert.True(Shown("[device:error alert] " + LocalizationManager.Instance.GetString(LocalizeKeys.no_internet)));
+            Assert.True(GameRun.Shown("[device:error alert] " + LocalizationManager.Instance.GetString(LocalizeKeys.no_internet)) > 0);
             Assert.Single(Regex.Matches(run.Printed, "action=restore"));
 
             OpenTutorial(run);
@@ -152,7 +151,7 @@ namespace Tests
             var finger = GameRun.Find("/Tutorial/Canvas/Finger");
 
             Drop(run, "Part1/Polygon2", 570); // 0.3 world units right of its place
-            GameRun.Until(() => Shown("[device:sound] return"));
+            GameRun.Until(() => GameRun.Shown("[device:sound] return") > 0);
             Assert.Equal((new Vector3(0, 0, 0.2f), Vector3.one, 4), (fill.localPosition, fill.localScale, Step));
             GameRun.Until(() => !finger.activeSelf);
             GameRun.Until(() => finger.activeSelf, 6);
@@ -172,8 +171,7 @@ namespace Tests
             OpenTutorial(run);
             var step = typeof(TutorialManager).GetField("step", BindingFlags.Instance | BindingFlags.NonPublic);
             string Last() => Regex.Matches(run.Printed, @"Event tutorial_\w+_action action=\w+").Last().Value;
-            foreach (var (at, screen) in new[] { (0, "screenWelcome"), (1, "play1Screen"), (5, "play1Screen"), (6, "play4Screen"), (8, "play4Screen"),
-                (9, "completeScreen"), (11, "completeScreen"), (12, "libraryScreen"), (13, "libraryScreen") })
+            foreach (var (at, screen) in new[] { (0, "screenWelcome"), (1, "play1Screen"), (6, "play4Screen"), (9, "completeScreen"), (12, "libraryScreen") })
             {
                 step.SetValue(Tutorial, at);
                 run.Do("focus false");

@@ -25,7 +25,6 @@ namespace ContentServer
 		readonly object m_lock = new object();
 
 		public string Root => m_root;
-		public int Port => m_port;
 
 		/// <summary>Serves root on 127.0.0.1:port (0 = a free port) and returns the port.</summary>
 		public int Start(int port, string root)

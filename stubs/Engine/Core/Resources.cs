@@ -71,7 +71,6 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		internal static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
 		readonly Dictionary<string, JsonElement> m_Assets = new Dictionary<string, JsonElement>();
 		readonly Dictionary<string, Object> m_LoadedAssets = new Dictionary<string, Object>();
 		AssetBundle() { }
@@ -90,7 +89,6 @@ namespace UnityEngine
 				using var doc = JsonDocument.Parse(bytes);
 				var b = new AssetBundle { name = name };
 				foreach (var p in doc.RootElement.GetProperty("assets").EnumerateObject()) b.m_Assets[p.Name] = p.Value.Clone();
-				s_Loaded.Add(b);
 				return b;
 			}
 			catch (Exception e) when (e is JsonException || e is KeyNotFoundException || e is InvalidOperationException)
@@ -135,7 +133,6 @@ namespace UnityEngine
 		{
 			if (unloadAllLoadedObjects) foreach (var o in m_LoadedAssets.Values) DestroyImmediate(o);
 			m_LoadedAssets.Clear();
-			s_Loaded.Remove(this);
 			m_Destroyed = true;
 		}
 	}

@@ -68,31 +68,8 @@ namespace UnityEngine
 
 		public void Apply() { }
 
-		/// <summary>Copies pixels from RenderTexture.active (the screen, which is blank here, when none) into this texture.</summary>
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
-		{
-			int b = Bpp(format);
-			if (b != 3 && b != 4) { Debug.LogError("Unsupported texture format - needs to be ARGB32, RGBA32, RGB24, Alpha8 or one of float formats"); return; }
-			var rt = RenderTexture.active;
-			for (int y = 0; y < (int)source.height; y++)
-				for (int x = 0; x < (int)source.width; x++)
-				{
-					int sx = (int)source.x + x, sy = (int)source.y + y, dx = destX + x, dy = destY + y;
-					if (dx < 0 || dy < 0 || dx >= m_Width || dy >= m_Height) continue;
-					Color32 c = rt != null && sx >= 0 && sy >= 0 && sx < rt.width && sy < rt.height ? rt.Pixel(sx, sy) : new Color32(0, 0, 0, 255);
-					SetPixel32(dx, dy, c);
-				}
-		}
-
-		void SetPixel32(int x, int y, Color32 c)
-		{
-			int b = Bpp(format), i = (y * m_Width + x) * b;
-			switch (format)
-			{
-				case TextureFormat.RGB24: m_Data[i] = c.r; m_Data[i + 1] = c.g; m_Data[i + 2] = c.b; break;
-				case TextureFormat.RGBA32: m_Data[i] = c.r; m_Data[i + 1] = c.g; m_Data[i + 2] = c.b; m_Data[i + 3] = c.a; break;
-			}
-		}
+		/// <summary>Nothing is rendered here, so the pixels read stay blank: the texture keeps its size and bytes.</summary>
+		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
 
 		Color32 GetPixel32(int x, int y)
 		{
@@ -155,12 +132,5 @@ namespace UnityEngine
 		public int antiAliasing = 1;
 
 		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
-
-		internal Color32 Pixel(int x, int y)
-		{
-			if (m_Data == null) return new Color32(0, 0, 0, 0);
-			int i = (y * m_Width + x) * 4;
-			return new Color32(m_Data[i], m_Data[i + 1], m_Data[i + 2], m_Data[i + 3]);
-		}
 	}
 }

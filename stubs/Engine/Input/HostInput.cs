@@ -67,7 +67,7 @@ namespace StandIn
 		{
 			int i = Input.s_Touches.FindIndex(t => t.fingerId == id);
 			var old = i >= 0 ? Input.s_Touches[i].position : pos;
-			var touch = new Touch { fingerId = id, position = pos, rawPosition = pos, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : pos - old, deltaTime = Time.deltaTime, tapCount = 1, phase = phase, pressure = 1f };
+			var touch = new Touch { fingerId = id, position = pos, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : pos - old, deltaTime = Time.deltaTime, phase = phase };
 			if (i >= 0) Input.s_Touches[i] = touch; else Input.s_Touches.Add(touch);
 			if (id != 0) return;
 			Input.s_MousePosition = pos;
@@ -154,11 +154,10 @@ namespace StandIn
 			var p = new PointerEventData(EventSystem.current)
 			{
 				pointerId = 0, position = pos, pressPosition = pos, button = PointerEventData.InputButton.Left,
-				eligibleForClick = true, clickCount = 1, clickTime = Time.unscaledTime, pointerEnter = target, rawPointerPress = target,
+				eligibleForClick = true,
 			};
 			p.pointerPress = ExecuteHierarchy<IPointerDownHandler>(target, p, h => h.OnPointerDown(p)) ?? GetEventHandler<IPointerClickHandler>(target);
 			p.pointerDrag = GetEventHandler<IDragHandler>(target);
-			if (p.pointerDrag != null) Execute<IInitializePotentialDragHandler>(p.pointerDrag, h => h.OnInitializePotentialDrag(p));
 			return p;
 		}
 
@@ -177,7 +176,7 @@ namespace StandIn
 			if (p.pointerPress != p.pointerDrag)
 			{
 				if (p.pointerPress != null) Execute<IPointerUpHandler>(p.pointerPress, h => h.OnPointerUp(p));
-				p.eligibleForClick = false; p.pointerPress = null; p.rawPointerPress = null;
+				p.eligibleForClick = false; p.pointerPress = null;
 			}
 			Execute<IDragHandler>(p.pointerDrag, h => h.OnDrag(p));
 		}
@@ -191,7 +190,7 @@ namespace StandIn
 			if (p.pointerPress != null && p.eligibleForClick && p.pointerPress == GetEventHandler<IPointerClickHandler>(target))
 				Execute<IPointerClickHandler>(p.pointerPress, h => h.OnPointerClick(p));
 			if (p.pointerDrag != null && p.dragging) Execute<IEndDragHandler>(p.pointerDrag, h => h.OnEndDrag(p));
-			p.eligibleForClick = false; p.pointerPress = null; p.rawPointerPress = null; p.dragging = false; p.pointerDrag = null;
+			p.eligibleForClick = false; p.pointerPress = null; p.dragging = false; p.pointerDrag = null;
 		}
 
 		// ---- handler lookup, as the engine's ExecuteEvents ----

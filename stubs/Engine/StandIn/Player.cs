@@ -61,18 +61,6 @@ namespace StandIn
 
 		public static IEnumerable<GameObject> Roots => s_Roots.Where(r => !r.m_Destroyed).ToList();
 
-		public static GameObject Find(string path)
-		{
-			var parts = path.TrimStart('/').Split('/');
-			foreach (var root in Roots)
-			{
-				if (root.name != parts[0]) continue;
-				var t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-				if (t != null) return t.gameObject;
-			}
-			return null;
-		}
-
 		// ---- lifecycle ----
 		internal static void Refresh(GameObject go)
 		{

@@ -151,21 +151,14 @@ namespace StandIn
 			return go.GetComponent(want);
 		}
 
-		static Object FromAsset(Object asset, Type want)
-		{
-			if (asset == null || want.IsInstanceOfType(asset)) return asset;
-			if (asset is GameObject g && typeof(Component).IsAssignableFrom(want)) return g.GetComponent(want);
-			return null;
-		}
-
 		internal static object Read(JsonElement v, Type t, GameObject root)
 		{
 			if (v.ValueKind == JsonValueKind.Null) return null;
 			if (v.ValueKind == JsonValueKind.Object)
 			{
 				if (v.TryGetProperty("ref", out var r)) return Ref(root, r.GetString(), t);
-				if (v.TryGetProperty("res", out var res)) return FromAsset(Resources.Load(res.GetString()), t);
-				if (v.TryGetProperty("new", out var kind)) return FromAsset(Assets.CreateNew(kind.GetString(), v.Clone()), t);
+				if (v.TryGetProperty("res", out var res)) return Resources.As(Resources.Load(res.GetString()), t);
+				if (v.TryGetProperty("new", out var kind)) return Resources.As(Assets.CreateNew(kind.GetString(), v.Clone()), t);
 				if (Cloner.DictTypes(t) is Type[] kv)
 				{
 					var d = (IDictionary)Activator.CreateInstance(t, true);
@@ -216,6 +209,6 @@ namespace StandIn
 			return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 		}
 
-		internal static void Reset() { Resources.s_Cache.Clear(); AssetBundle.s_Loaded.Clear(); }
+		internal static void Reset() { Resources.s_Cache.Clear(); }
 	}
 }

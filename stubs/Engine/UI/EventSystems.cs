@@ -49,13 +49,9 @@ namespace UnityEngine.EventSystems
 		public Vector2 delta;
 		public Vector2 pressPosition;
 		public InputButton button;
-		public float clickTime;
-		public int clickCount;
 		public bool dragging;
 		public bool eligibleForClick;
-		public GameObject pointerEnter;
 		public GameObject pointerPress;
-		public GameObject rawPointerPress;
 		public GameObject pointerDrag;
 	}
 
@@ -63,7 +59,6 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
