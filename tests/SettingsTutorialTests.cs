@@ -198,7 +198,7 @@ namespace Tests
             Assert.Contains("Event tutorial_play1Screen_action action=close", run.Printed);
             Assert.Null(Tutorial);
             run.Do("focus false");
-            Assert.Equal(1, Regex.Matches(run.Printed, "tutorial_play1Screen_action").Count);
+            Assert.Single(Regex.Matches(run.Printed, "tutorial_play1Screen_action"));
         }
     }
 }
