@@ -67,7 +67,7 @@ namespace StandIn
 		{
 			int i = Input.s_Touches.FindIndex(t => t.fingerId == id);
 			var old = i >= 0 ? Input.s_Touches[i].position : pos;
-			var touch = new Touch { fingerId = id, position = pos, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : pos - old, deltaTime = Time.deltaTime, phase = phase };
+			var touch = new Touch { fingerId = id, position = pos, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : pos - old, phase = phase };
 			if (i >= 0) Input.s_Touches[i] = touch; else Input.s_Touches.Add(touch);
 			if (id != 0) return;
 			Input.s_MousePosition = pos;
