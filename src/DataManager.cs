@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
 
@@ -233,6 +234,7 @@ public class DataManager : MonoBehaviour
 		await www;
 		if (string.IsNullOrEmpty(www.error))
 			data = www.bytes;
+		www.Dispose();
 
 		return data;
 	}
@@ -283,7 +285,7 @@ public class DataManager : MonoBehaviour
 		var result = default(T);
 		using (var stream = new MemoryStream(data))
 		{
-			var formatter = new BinaryFormatter();
+			var formatter = new BinaryFormatter { Binder = new NumbersModelBinder() };
 			result = (T) formatter.Deserialize(stream);
 
 			stream.Close();
@@ -361,6 +363,27 @@ public class DataManager : MonoBehaviour
 	private const string PREVIEW_EXT = ".asi";
 	private const string SCREENSHOT_EXT = ".asi1";
 	private const string NUMBERS_EXT = ".asn";
+
+	/// <summary>
+	/// Numbers model files come from the server, so they may name only the types a NumbersModel is
+	/// made of.
+	/// </summary>
+	private sealed class NumbersModelBinder : SerializationBinder
+	{
+		private static readonly Type[] Allowed =
+		{
+			typeof(NumbersModel), typeof(NumbersModel.NumberModel), typeof(Dictionary<int, NumbersModel.NumberModel>),
+			typeof(KeyValuePair<int, NumbersModel.NumberModel>), typeof(KeyValuePair<int, NumbersModel.NumberModel>[]),
+			EqualityComparer<int>.Default.GetType()
+		};
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			var type = Type.GetType(typeName + ", " + assemblyName);
+			if (Array.IndexOf(Allowed, type) < 0) throw new SerializationException("not a numbers model type: " + typeName);
+			return type;
+		}
+	}
 
 	/// <summary>
 	/// The published pictures, newest first; the library tabs leave out completed ones while
@@ -496,7 +519,7 @@ public class DataManager : MonoBehaviour
 
 				using (var stream = new MemoryStream(data))
 				{
-					var formatter = new BinaryFormatter();
+					var formatter = new BinaryFormatter { Binder = new NumbersModelBinder() };
 					result = (NumbersModel) formatter.Deserialize(stream);
 				}
 
@@ -596,7 +619,7 @@ public class DataManager : MonoBehaviour
 
 			m_savingFiles.Add(innerFileName);
 			
-			while (isWriting)
+			for (var tries = 0; isWriting && tries < 10; tries++)
 			{
                 bool act()
                 {

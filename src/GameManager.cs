@@ -283,28 +283,30 @@ public class GameManager : MonoBehaviour
 		}
 		m_saving = true;
 
-		// Symbol textures are hidden so the preview photo shows only the coloured picture. They
-		// are restored right after the shot.
-		foreach(var item in CurrentWorkData.AssetImageInstance.GetSymbols()) {
-			item.HideTexture();
-		}
-
-		var texture = m_picturePhotographer.TakeAPhoto(false);
-
-		foreach(var item in CurrentWorkData.AssetImageInstance.GetSymbols()) {
-			item.ResetTexture();
-		}
-
-		if(texture != null) {
-			// Retries every 0.1 s until the preview is accepted. Nothing is saved when the photo
-			// is null.
-			while(!await CurrentWorkData.SetNewPreview(texture)) {
-				await Awaiters.Seconds(0.1f);
+		try {
+			// Symbol textures are hidden so the preview photo shows only the coloured picture. They
+			// are restored right after the shot.
+			foreach(var item in CurrentWorkData.AssetImageInstance.GetSymbols()) {
+				item.HideTexture();
 			}
-			await MainManager.Instance.SavedWorksList.Save(CurrentWorkData);
-		}
 
-		m_saving = false;
+			var texture = m_picturePhotographer.TakeAPhoto(false);
+
+			foreach(var item in CurrentWorkData.AssetImageInstance.GetSymbols()) {
+				item.ResetTexture();
+			}
+
+			if(texture != null) {
+				// Retries every 0.1 s until the preview is accepted. Nothing is saved when the photo
+				// is null.
+				while(!await CurrentWorkData.SetNewPreview(texture)) {
+					await Awaiters.Seconds(0.1f);
+				}
+				await MainManager.Instance.SavedWorksList.Save(CurrentWorkData);
+			}
+		} finally {
+			m_saving = false;
+		}
 	}
 
 	/// <summary>

@@ -92,6 +92,8 @@ public class GetPremiumWindow : MonoBehaviour
 		// closing rules.
 		AppData.IsFirstLaunchPremiumWindow = false;
 		UnSubscribeEvents();
+		if (MainManager.Instance != null)
+			MainManager.Instance.ChangeAplicationPauseState -= new Action<bool>(OnPauseStateChanged);
 	}
 
 	private void OnValueChanged(Vector2 pos)

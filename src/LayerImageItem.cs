@@ -294,6 +294,12 @@ public class LayerImageItem : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        // Each region made its own number material, so it goes with the region.
+        if (m_numberMaterial != null) Destroy(m_numberMaterial);
+    }
+
     private void CreateNumberMeshRenderer()
     {
         _numberRenderer = Instantiate(GameConfig.Instance.NumberMeshRenderer, transform);

@@ -177,7 +177,8 @@ public class ModelUI : MonoBehaviour {
                     } else {
                         SceneTools.EnableEventSystem();
                         DDebug.LogError( "Fail to load" );
-                        LoadLevel();
+                        // The tile is given back, so a tap tries again.
+                        Init();
                     }
                 }
             }

@@ -69,17 +69,29 @@ public class ModelsScroll : MonoBehaviour
 		// Input stays off during the rebuild. On page 0 with no windows open, the rebuild happens
 		// behind a white cover that stays up 700 ms longer.
 		SceneTools.DisableEventSystem();
-		if (PageTabToggle.LastPage == 0 && WindowsManager.Instance.Windows.Count == 0)
+		try
 		{
-			await SceneTools.WhiteShow();
+			if (PageTabToggle.LastPage == 0 && WindowsManager.Instance.Windows.Count == 0)
+			{
+				await SceneTools.WhiteShow();
 
-			await UpdateList();
-			await Task.Delay(700);
-			await SceneTools.WhiteHide();
+				try
+				{
+					await UpdateList();
+					await Task.Delay(700);
+				}
+				finally
+				{
+					await SceneTools.WhiteHide();
+				}
+			}
+			else
+				await UpdateList();
 		}
-		else
-			await UpdateList();
-		SceneTools.EnableEventSystem();
+		finally
+		{
+			SceneTools.EnableEventSystem();
+		}
 	}
 
 	private async void Start()

@@ -124,26 +124,31 @@ public class MoreSettingsManager : MonoBehaviour {
 
         // Input stays off while data reloads and the lists refresh, then for one more second.
         SceneTools.DisableEventSystem();
-        await DataManager.Instance.ClearAllAndLoadNew();                
-        // FindObjectsOfTypeAll includes inactive objects, so hidden lists are refreshed too. They
-        // update one after another.
-        var items = Resources.FindObjectsOfTypeAll(typeof(ModelsScroll)) as ModelsScroll[];
-
-        if (items != null)
+        try
         {
-            foreach (ModelsScroll item in items)
+            await DataManager.Instance.ClearAllAndLoadNew();                
+            // FindObjectsOfTypeAll includes inactive objects, so hidden lists are refreshed too. They
+            // update one after another.
+            var items = Resources.FindObjectsOfTypeAll(typeof(ModelsScroll)) as ModelsScroll[];
+
+            if (items != null)
             {
-                await item.UpdateList();
+                foreach (ModelsScroll item in items)
+                {
+                    await item.UpdateList();
+                }
             }
+
+            await Task.Delay(1000);        
         }
+        finally
+        {
+            SceneTools.EnableEventSystem();
 
-        await Task.Delay(1000);        
-
-        SceneTools.EnableEventSystem();
-
-        soundToggle.isOn = !soundToggle.isOn;        
-        musicToggle.isOn = !musicToggle.isOn;        
-        showCompletedToggle.isOn = !showCompletedToggle.isOn;
+            soundToggle.isOn = !soundToggle.isOn;        
+            musicToggle.isOn = !musicToggle.isOn;        
+            showCompletedToggle.isOn = !showCompletedToggle.isOn;
+        }
     }
 
 }

@@ -24,7 +24,7 @@ public class PageTabToggle : MonoBehaviour
         GameOver = false;
         tabSystem.Awake_SetCurrent(LastPage);
         EventManager.ScreenStatistics.SetActivePage(LastPage);
-        WindowsManager.Instance.BarStyle = LastPage == 1 ? StatusBarWrapper.Style.Light : StatusBarWrapper.Style.Dark;
+        WindowsManager.Instance.BarStyle = LastPage == 2 ? StatusBarWrapper.Style.Light : StatusBarWrapper.Style.Dark;
         StatusBarWrapper.BarStyle(WindowsManager.Instance.BarStyle);
     }
 

@@ -30,7 +30,7 @@ public class PairManager : MonoBehaviour
     private PairUI[] _pairs;
     private List<ImageInfo> _images;
     /// <summary>
-    /// Static cache keyed by image Key, shared by every PairManager and cleared when any one of
+    /// Static cache keyed by image Key, shared by every PairManager and emptied when any one of
     /// them is destroyed.
     /// </summary>
     public static Dictionary<string,WorkData> _works;
@@ -256,6 +256,6 @@ public class PairManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        _works = null;
+        _works?.Clear();
     }
 }

@@ -155,7 +155,6 @@ public class PremiumModelWindow : MonoBehaviour
         SetAnimActive(active: true);
         while (time > 0)
         {
-            time--;
             await Task.Delay(1000);
             if (!this)
             {
@@ -175,6 +174,8 @@ public class PremiumModelWindow : MonoBehaviour
                 time = 0;
                 break;
             }
+            // Counted only once the second passed uninterrupted, so an early exit keeps time above 0.
+            time--;
         }
         if (this)
         {

@@ -148,6 +148,8 @@ public class SceneTools : MonoBehaviour
 		{
 			asyncOperation = LoadSceneNativeAsync(scene);
 			await asyncOperation;
+			action?.Invoke();
+			OnSceneLoaded();
 		}
 
 		SceneNowLoading = false;
@@ -188,6 +190,7 @@ public class SceneTools : MonoBehaviour
 		else
 		{
 			LoadSceneNative(scene);
+			action?.Invoke();
 			Instance.OnSceneLoaded();
 		}
 	}
@@ -243,12 +246,12 @@ public class SceneTools : MonoBehaviour
 	{
 		// Paths are relative to the project folder. The input is read as triples of words.
 		string text = File.ReadAllText("Assets/Editor/ad_tokens.txt");
-		for(int i = 0; i < 100; i++)
-			text = text.Replace("  ", " ");
 		for (int i = 0; i < 100; i++)
 			text = text.Replace("\n", " ");
 		for (int i = 0; i < 100; i++)
 			text = text.Replace("\t", " ");
+		for(int i = 0; i < 100; i++)
+			text = text.Replace("  ", " ");
 
 		while (text.Length > 0 && text[0] == ' ')
 		{
@@ -270,7 +273,7 @@ public class SceneTools : MonoBehaviour
 		for (int i = 0; data.Length / 3 > i; i++)
 		{
 			if (!data[i * 3 + 2].Equals("-"))
-				File.AppendAllText("Assets/Editor/ad_tokens_out.txt",  "\n" + $"{data[i * 3]};e{i + 1};{data[i * 3 + 2]};{data[i * 3 + 2]}");
+				File.AppendAllText("Assets/Editor/ad_tokens_out.txt",  "\n" + $"{data[i * 3]};e{i + 1};{data[i * 3 + 1]};{data[i * 3 + 2]}");
 		}
 	}
 }

@@ -264,7 +264,7 @@ public class SendJiraImage : MonoBehaviour
     UnityWebRequest CreateImageUnityWebRequest(string url, byte[] data)
     {
         List<IMultipartFormSection> formData = new List<IMultipartFormSection>();
-        formData.Add(new MultipartFormFileSection("file", data, string.Format("contentBug_{0}.png", GameManager.CurrentWorkData.ImageInfo.Key), "image/jpeg"));
+        formData.Add(new MultipartFormFileSection("file", data, string.Format("contentBug_{0}.jpg", GameManager.CurrentWorkData.ImageInfo.Key), "image/jpeg"));
 
         UnityWebRequest www = UnityWebRequest.Post(url, formData);
         www.SetRequestHeader("Authorization", "Basic " + GetAuthToken());

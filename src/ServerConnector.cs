@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using MiniJSON;
 using UnityEngine;
@@ -70,7 +71,9 @@ public class ServerConnector : MonoBehaviour
     public async Task<byte[]> GetRawBytes(string fileName)
     {
         WWW www = await ChooseHostAndRequestForWWW(fileName, 10f);
-        return www?.bytes;
+        var bytes = www?.bytes;
+        www?.Dispose();
+        return bytes;
     }
 
     public async Task<LockitInfo> GetLockit()
@@ -96,6 +99,10 @@ public class ServerConnector : MonoBehaviour
             DDebug.Log($"lockit not on server: error\n{e}");
             return null;
         }
+        finally
+        {
+            www.Dispose();
+        }
     }
 
     public async Task<ApiUrlInfo> GetApiUrlInfo(float time = -1)
@@ -115,7 +122,7 @@ public class ServerConnector : MonoBehaviour
     {
         string text2 = www.text;
         // One leading character before the JSON is dropped before parsing.
-        if (text2[0] != '{' && text2[0] != '[')
+        if (text2.Length > 0 && text2[0] != '{' && text2[0] != '[')
         {
             text2 = text2.Remove(0, 1);
         }
@@ -163,7 +170,7 @@ public class ServerConnector : MonoBehaviour
                 {
                     string dateStr = uwr.GetResponseHeader("Last-Modified");
                     DateTime dateModified;
-                    if (DateTime.TryParse(dateStr, out dateModified))
+                    if (DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateModified))
                     {
                         // A missing or unparsable Last-Modified header falls through to the next
                         // host.
@@ -184,7 +191,13 @@ public class ServerConnector : MonoBehaviour
             return null;
         }
 
-        object deserialize = Json.Deserialize(www.text);
+        // The same leading character the predicate dropped is dropped here.
+        string text = www.text;
+        if (text[0] != '{' && text[0] != '[')
+        {
+            text = text.Remove(0, 1);
+        }
+        object deserialize = Json.Deserialize(text);
         www.Dispose();
 
         return deserialize;
@@ -203,6 +216,7 @@ public class ServerConnector : MonoBehaviour
             // host fails.
             if (www == null || predicate != null && !predicate(www))
             {
+                www?.Dispose();
                 continue;
             }
             return www;

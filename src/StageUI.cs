@@ -48,11 +48,12 @@ public class StageUI : MonoBehaviour
         var parent = thisRectTr.parent.GetComponent<RectTransform>();
         // 127 units per gap between stages. For example, 5 stages give 508.
         var size = 127 * (indexCount - 1);
-        if (parent.rect.width > size)
+        var standart = parent.rect.width > size;
+        if (standart)
         {
             parent.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, size);
         }
-        return parent.rect.width > size;
+        return standart;
     }
 
     public void InitPosition(int index, int indexCount, bool standart)

@@ -43,7 +43,7 @@ public class SubscriptionContentInfo : MonoBehaviour
 		await Awaiters.NextFrame;
 		// Unity's == reports a destroyed object as null, which guards against destruction during
 		// the awaits.
-		if (!(base.gameObject == null))
+		if (!(this == null))
 		{
 			base.gameObject.SetActive(value: true);
 			switch (type)

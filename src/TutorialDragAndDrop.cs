@@ -89,7 +89,7 @@ public class TutorialDragAndDrop : MonoBehaviour, IBeginDragHandler, IDragHandle
 			{
 				OnEndDrag(null);
 			}
-			if (Input.touchCount == 0)
+			else if (Input.touchCount == 0)
             {
 				OnEndDrag(null);
             }

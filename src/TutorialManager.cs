@@ -92,10 +92,10 @@ public class TutorialManager : MonoBehaviour
             ShowFullscreenSpeaker();
             await Task.Delay(500);
             block.SetActive(false);
-            // Sent through EventManager directly, because SendEvent would drop it while
-            // _activateTutorialEvents is still false.
-            EventManager.SendEvent(EventToken.tutorial_screenWelcome_displayed, temp);
         }
+        // Sent through EventManager directly, because SendEvent would drop it while
+        // _activateTutorialEvents is still false.
+        EventManager.SendEvent(EventToken.tutorial_screenWelcome_displayed, temp);
         _activateTutorialEvents = true;
         MainManager.Instance.ChangeAplicationPauseState += ApplicationPause;
     }
@@ -119,8 +119,8 @@ public class TutorialManager : MonoBehaviour
 
     public void StopTutorial()
     {
-        // Maps step to screen: 0 welcome, 1–5 first play screen, 6–8 four-piece screen, 9–11
-        // complete screen, 12–13 library.
+        // Maps step to screen: 0 welcome, 1–5 first play screen, 6–9 four-piece screen, 10–12
+        // complete screen, 13 library.
         switch (step)
         {
             case 0:
@@ -140,18 +140,18 @@ public class TutorialManager : MonoBehaviour
             case 6:
             case 7:
             case 8:
+            case 9:
                 {
                     SendEvent(EventToken.tutorial_play4Screen_action, new KeyValuePair<string, string>("action", "close"));
                     break;
                 }
-            case 9:
             case 10:
             case 11:
+            case 12:
                 {
                     SendEvent(EventToken.tutorial_completeScreen_action, new KeyValuePair<string, string>("action", "close"));
                     break;
                 }
-            case 12:
             case 13:
                 {
                     SendEvent(EventToken.tutorial_libraryScreen_action, new KeyValuePair<string, string>("action", "close"));
@@ -271,18 +271,18 @@ public class TutorialManager : MonoBehaviour
                 case 6:
                 case 7:
                 case 8:
+                case 9:
                     {
                         SendEvent(EventToken.tutorial_play4Screen_action, new KeyValuePair<string, string>("action", "appInBackground"));
                         break;
                     }
-                case 9:
                 case 10:
                 case 11:
+                case 12:
                     {
                         SendEvent(EventToken.tutorial_completeScreen_action, new KeyValuePair<string, string>("action", "appInBackground"));
                         break;
                     }
-                case 12:
                 case 13:
                     {
                         SendEvent(EventToken.tutorial_libraryScreen_action, new KeyValuePair<string, string>("action", "appInBackground"));

@@ -52,9 +52,9 @@ public class UISymbolsPanel : MonoBehaviour
     /// Not awaited. Clearing and page building run before this returns; only the size fitter step
     /// happens after the awaited update.
     /// </summary>
-    public void SetSymbols(List<LayerSymbolItem> symbols)
+    public async void SetSymbols(List<LayerSymbolItem> symbols)
     {
-        SetSymbolsCoroutine(symbols);
+        await SetSymbolsCoroutine(symbols);
     }
 
     private async Task SetSymbolsCoroutine(List<LayerSymbolItem> symbols)
@@ -114,7 +114,7 @@ public class UISymbolsPanel : MonoBehaviour
 
         for (var i = 0; i < m_rowColorsCount; i++) page.ColumnWidths[i] = m_cellSize;
 
-        (page.transform as RectTransform).sizeDelta = new Vector2(m_rowColorsCount * m_cellSize, m_cellSize * m_pageColorsCount);
+        (page.transform as RectTransform).sizeDelta = new Vector2(m_rowColorsCount * m_cellSize, m_cellSize * (m_pageColorsCount / m_rowColorsCount));
 
         for (int i = 0, count = symbolItems.Count; i < count; i++)
         {
@@ -232,6 +232,7 @@ public class UISymbolsPanel : MonoBehaviour
             Destroy(point.gameObject);
         }
         m_points.Clear();
+        m_scrollSnap.OnSelectionPageChangedEvent.RemoveListener(OnSelectIndex);
 
         var w = RectTransformProperty.rect.width;
 
@@ -240,13 +241,13 @@ public class UISymbolsPanel : MonoBehaviour
         var i = 10;
 
         // This searches downward from 10 per row for the first count whose ratio reaches 0.25,
-        // then adds one. If i reaches 0, the float division gives infinity and the loop stops at
-        // 1. For example, w=1080 and h=1920 stops at i=4 (0.281), so i becomes 5.
+        // then adds one. If i reaches 0 the loop stops at 1, also while the width is still 0. For
+        // example, w=1080 and h=1920 stops at i=4 (0.281), so i becomes 5.
         while (true)
         {
             var res = w / i / h * 2;
 
-            if (res >= 0.25f)
+            if (res >= 0.25f || i == 0)
             {
                 i++;
                 break;

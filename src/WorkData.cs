@@ -16,12 +16,6 @@ public class WorkData
     [NonSerialized] private AssetImage m_assetImagePrefab;
     [NonSerialized] private AssetImage m_assetImageInstance;
 
-    /// <summary>
-    /// Reference counts are static and keyed by ImageID, so every WorkData with the same ID shares
-    /// one count for the preview.
-    /// </summary>
-    private static readonly Dictionary<string, int> _references = new Dictionary<string, int>();
-
     [NonSerialized] private bool m_isScreenshotBytes;
     [NonSerialized] private byte[] m_previewBytes;
 
@@ -50,18 +44,10 @@ public class WorkData
 
     public AssetImage AssetImagePrefab => m_assetImagePrefab;
 
-    private int m_refCount
-    {
-        get
-        {
-            // The first read for an ID inserts a zero entry, so this getter also writes to the
-            // dictionary.
-            if (!_references.ContainsKey(ImageID))
-                _references.Add(ImageID, 0);
-            return _references[ImageID];
-        }
-        set => _references[ImageID] = value;
-    }
+    /// <summary>
+    /// Each WorkData counts the loads of its own preview, since each one holds its own texture.
+    /// </summary>
+    [NonSerialized] private int m_refCount;
 
     public string ImageID { get; private set; }
 
@@ -106,7 +92,8 @@ public class WorkData
         // even if the load returns null.
         m_refCount += 1;
         // Waits for a load already running on this instance, so the preview is built once.
-        await new WaitUntil(() => !m_loadingTextureAsync);
+        while (m_loadingTextureAsync)
+            await new WaitUntil(() => !m_loadingTextureAsync);
         if (m_previewTex == null)
         {
             m_loadingTextureAsync = true;
@@ -133,8 +120,7 @@ public class WorkData
 
     public void UnloadTexture()
     {
-        // Extra unloads are clamped at zero. The preview is freed only when the shared count
-        // reaches zero.
+        // Extra unloads are clamped at zero. The preview is freed only when the count reaches zero.
         m_refCount -= 1;
         if (m_refCount < 0)
             m_refCount = 0;
@@ -145,7 +131,8 @@ public class WorkData
 
     public async Task<AssetImage> TryLoad()
     {
-        await new WaitUntil(() => !m_isAssetLoading);
+        while (m_isAssetLoading)
+            await new WaitUntil(() => !m_isAssetLoading);
         {
             if (m_assetImagePrefab == null)
             {
@@ -213,7 +200,11 @@ public class WorkData
         }
         catch (Exception e)
         {
+            // Bytes that don't fit give no preview, and the next load reads them again.
             DDebug.LogError(e);
+            UnityEngine.Object.Destroy(m_previewTex);
+            m_previewBytes = null;
+            return m_previewTex = null;
         }
 
         m_previewTex.wrapMode = TextureWrapMode.Clamp;
@@ -257,21 +248,32 @@ public class WorkData
         m_assetBundleMain = await ImageInfo.GetAssetBundle();
         if (m_assetBundleMain == null) return;
 
-        // Only the first asset in the bundle is used as the prefab.
-        var loadAssetRequest = m_assetBundleMain.LoadAssetAsync<GameObject>(m_assetBundleMain.GetAllAssetNames()[0]);
-        await loadAssetRequest;
-        var prefabObj = loadAssetRequest.asset as GameObject;
-        var prefabSceneObject = prefabObj;
-
-        m_assetImagePrefab = prefabSceneObject.GetComponent<AssetImage>();
-
-        if (m_assetImagePrefab != null)
+        try
         {
-            var assetImage = m_assetImagePrefab;
-            assetImage.NumberModelPtr = await ImageInfo.GetNumbersModel();
-        }
+            // Only the first asset in the bundle is used as the prefab.
+            var loadAssetRequest = m_assetBundleMain.LoadAssetAsync<GameObject>(m_assetBundleMain.GetAllAssetNames()[0]);
+            await loadAssetRequest;
+            var prefabObj = loadAssetRequest.asset as GameObject;
+            var prefabSceneObject = prefabObj;
 
-        // Passing false frees the bundle but keeps the loaded prefab alive.
-        m_assetBundleMain.Unload(false);
+            m_assetImagePrefab = prefabSceneObject.GetComponent<AssetImage>();
+
+            if (m_assetImagePrefab != null)
+            {
+                var assetImage = m_assetImagePrefab;
+                assetImage.NumberModelPtr = await ImageInfo.GetNumbersModel();
+            }
+        }
+        catch (Exception e)
+        {
+            // A bundle without a usable prefab gives no prefab, as a missing bundle does.
+            DDebug.LogError(e);
+            m_assetImagePrefab = null;
+        }
+        finally
+        {
+            // Passing false frees the bundle but keeps the loaded prefab alive.
+            m_assetBundleMain.Unload(false);
+        }
     }
 }

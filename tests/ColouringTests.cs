@@ -126,6 +126,8 @@ namespace Tests
             Open(run, Free2);
             Assert.Equal(2, Find("/Game/Content/Bottom/Symbols/Pages").transform.childCount);
             Assert.Equal(2, Find("/Game/Content/Bottom/Points").transform.childCount);
+            var page = (RectTransform)Find("/Game/Content/Bottom/Symbols/Pages").transform.GetChild(0);
+            Assert.Equal(2 * page.sizeDelta.x / (int)Field(Find<UISymbolsPanel>("/Game/Content/Bottom/Symbols"), "m_rowColorsCount"), page.sizeDelta.y, 3);
             var at = Camera.main.transform.position;
             run.Do("drag /Game/Content/Bottom/Symbols 900 300 700 300", () => !HostInput.Pending);
             Assert.Equal((true, at), (((RectTransform)Find("/Game/Content/Bottom/Symbols/Pages").transform).anchoredPosition.x < 0, Camera.main.transform.position));

@@ -80,7 +80,7 @@ namespace Tests
             GameRun.Until(() => GameRun.Shown("Issue created success") > 0);
             var issue = Path.Combine(run.Root, "tracker", "BUG-1");
             Assert.Contains("ImageId: free2", File.ReadAllText(Path.Combine(issue, "issue.json")));
-            Assert.True(new FileInfo(Path.Combine(issue, "contentBug_free2.png")).Length > 0);
+            Assert.True(new FileInfo(Path.Combine(issue, "contentBug_free2.jpg")).Length > 0);
             var comment = JsonDocument.Parse(File.ReadAllText(Path.Combine(issue, "comment-1.json"))).RootElement;
             Assert.Equal("a\"b\\c", comment.GetProperty("body").GetProperty("content")[0].GetProperty("content")[0].GetProperty("text").GetString());
         }
@@ -132,11 +132,11 @@ namespace Tests
             {
                 var work = Path.Combine(run.Data, "work");
                 Directory.CreateDirectory(Path.Combine(work, "Assets", "Editor"));
-                File.WriteAllText(Path.Combine(work, "Assets", "Editor", "ad_tokens.txt"), "level_up k1 abc\nbuy k2 -\nshare k3 xyz\n");
+                File.WriteAllText(Path.Combine(work, "Assets", "Editor", "ad_tokens.txt"), "level_up abc abcRel\n\nbuy k2 -\nshare\txyz \txyzRel\n");
                 Directory.SetCurrentDirectory(work);
                 try { Assert.Equal("", run.Do("menu /SceneTools generate tokens")); }
                 finally { Directory.SetCurrentDirectory(cwd); }
-                Assert.Equal("eventName;key;adjustToken;adjustTokenRel\nlevel_up;e1;abc;abc\nshare;e3;xyz;xyz",
+                Assert.Equal("eventName;key;adjustToken;adjustTokenRel\nlevel_up;e1;abc;abcRel\nshare;e3;xyz;xyzRel",
                     File.ReadAllText(Path.Combine(work, "Assets", "Editor", "ad_tokens_out.txt")));
 
                 var pair = (RectTransform)GameRun.Find(Tiles).transform;

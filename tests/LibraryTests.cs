@@ -97,7 +97,7 @@ namespace Tests
             Assert.Equal(AccessStatus.Free, DataManager.Instance.GetImageInfo("premium1").AccessStatus);
             Assert.Equal("Served heading", LocalizationManager.Instance.GetString(LocalizeKeys.premium_heading));
 
-            File.WriteAllText(root + "/versions", "{\"versions\": {\"images\": 2, \"localization\": 1}}");
+            File.WriteAllText(root + "/versions", "\uFEFF{\"versions\": {\"images\": 2, \"localization\": 1}}");
             File.Delete(root + "/servers");
             using var third = new GameRun(root: root, data: first.Data);
             Assert.NotNull(DataManager.Instance.GetImageInfo("free3"));
@@ -106,10 +106,30 @@ namespace Tests
         [Fact]
         public void APictureWhoseFilesCantBeHadGivesInputBack()
         {
-            using var run = new GameRun(content: r => File.Delete(r + "/pictures/free1.android.asc"));
+            using var run = new GameRun(content: r =>
+            {
+                File.Delete(r + "/pictures/free1.android.asc");
+                File.WriteAllText(r + "/pictures/free2.android.asc", "{\"assets\": {}}");
+            });
             StandIn.HostInput.Click(Tile("Library/New", "free1").gameObject);
             GameRun.Until(() => run.Printed.Contains("Fail to load"));
+            StandIn.HostInput.Click(Tile("Library/New", "free1").gameObject);
+            GameRun.Until(() => run.Printed.Split("Fail to load").Length == 3);
+            StandIn.HostInput.Click(Tile("Library/New", "free2").gameObject);
+            GameRun.Until(() => run.Printed.Split("Fail to load").Length == 4);
             run.Do("click /Menu/Tabs/More", () => GameRun.Find("/Menu/Pages/More").activeInHierarchy);
+        }
+
+        [Fact]
+        public void TwoWorksOfOnePictureEachFreeTheirOwnPreview()
+        {
+            using var run = new GameRun();
+            var works = new[] { new WorkData("free1"), new WorkData("free1") };
+            foreach (var work in works) work.ImageInfo = DataManager.Instance.GetImageInfo("free1");
+            var previews = works.Select(work => Await(work.LoadTextureAsync())).ToArray();
+            foreach (var work in works) work.UnloadTexture();
+            GameRun.Wait(0.1f);
+            Assert.All(previews, preview => Assert.True(preview == null));
         }
 
         [Theory]

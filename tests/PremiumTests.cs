@@ -53,6 +53,13 @@ namespace Tests
             Click(run, watch, () => !Usable(watch) && Find(Model + "/Wait").activeSelf);
             Until(() => Alerts(LocalizeKeys.video_unavail) > 0, 5);
             Assert.True(Usable(watch) && Find(Model + "/Simple").activeSelf);
+            // Another window opened during the wait ends it with no alert.
+            Click(run, watch, () => !Usable(watch));
+            WindowsManager.Instance.OpenWindow("Details");
+            Wait(1.5f);
+            Assert.Equal(1, Alerts(LocalizeKeys.video_unavail));
+            WindowsManager.Instance.Close(Find<WindowInfo>("/Windows/Container/Details(Clone)"));
+            Until(() => Usable(watch));
             Application.platform = RuntimePlatform.Android;
             Click(run, Model + "/Simple/GetPremium", () => Find(Gp) != null);
             Assert.Equal("library", MyIAPManager.Placement);

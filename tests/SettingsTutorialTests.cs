@@ -171,14 +171,14 @@ namespace Tests
             OpenTutorial(run);
             var step = typeof(TutorialManager).GetField("step", BindingFlags.Instance | BindingFlags.NonPublic);
             string Last() => Regex.Matches(run.Printed, @"Event tutorial_\w+_action action=\w+").Last().Value;
-            foreach (var (at, screen) in new[] { (0, "screenWelcome"), (1, "play1Screen"), (6, "play4Screen"), (9, "completeScreen"), (12, "libraryScreen") })
+            foreach (var (at, screen) in new[] { (0, "screenWelcome"), (1, "play1Screen"), (9, "play4Screen"), (12, "completeScreen"), (13, "libraryScreen") })
             {
                 step.SetValue(Tutorial, at);
                 run.Do("focus false");
                 Assert.Equal($"Event tutorial_{screen}_action action=appInBackground", Last());
                 run.Do("focus true");
             }
-            step.SetValue(Tutorial, 7);
+            step.SetValue(Tutorial, 9);
             Tutorial.StopTutorial();
             GameRun.Until(() => InMenu && SceneTools.ActiveScene == BuildScene.Menu);
             Assert.Equal("Event tutorial_play4Screen_action action=close", Last());
@@ -192,8 +192,8 @@ namespace Tests
             run.Do("click " + More + "HowToPlay", () => Tutorial != null && GameRun.Find<Animation>("/Speakers/Top/Dialog").IsPlaying("Dialog Top show"), 15);
             Assert.True(GameRun.Find("/Tutorial/Canvas/Stop").activeSelf);
             Assert.Equal(LocalizationManager.Instance.GetString(LocalizeKeys.tutorial_text2), Text("/Speakers/Top/Dialog/Text"));
-            Assert.DoesNotContain("tutorial_screenWelcome", run.Printed);
             GameRun.Until(() => Step == 1); // the first piece has flown in by itself
+            Assert.Contains("tutorial_screenWelcome_displayed placement=more", run.Printed);
             run.Do("click /Tutorial/Canvas/Stop", () => InMenu && SceneTools.ActiveScene == BuildScene.Menu);
             Assert.Contains("Event tutorial_play1Screen_action action=close", run.Printed);
             Assert.Null(Tutorial);
