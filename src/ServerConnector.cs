@@ -120,13 +120,18 @@ public class ServerConnector : MonoBehaviour
 
     private bool IsJsonPredicate(WWW www)
     {
+        return Json.Deserialize(JsonText(www)) != null;
+    }
+
+    private static string JsonText(WWW www)
+    {
         string text2 = www.text;
         // One leading character before the JSON is dropped before parsing.
         if (text2.Length > 0 && text2[0] != '{' && text2[0] != '[')
         {
             text2 = text2.Remove(0, 1);
         }
-        return Json.Deserialize(text2) != null;
+        return text2;
     }
 
     private async Task<List<string>> GetServerList(bool mainHost)
@@ -191,13 +196,7 @@ public class ServerConnector : MonoBehaviour
             return null;
         }
 
-        // The same leading character the predicate dropped is dropped here.
-        string text = www.text;
-        if (text[0] != '{' && text[0] != '[')
-        {
-            text = text.Remove(0, 1);
-        }
-        object deserialize = Json.Deserialize(text);
+        object deserialize = Json.Deserialize(JsonText(www));
         www.Dispose();
 
         return deserialize;
