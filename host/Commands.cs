@@ -12,7 +12,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// The typed commands of the start (DESIGN.md, "The start"). Run one line on the main thread,
+    /// The typed commands of the start (the README lists them). Run one line on the main thread,
     /// between frames; the returned text is what the command prints. Tests call Run directly.
     /// </summary>
     public static class Commands

@@ -11,7 +11,7 @@ using static Tests.GameRun;
 
 namespace Tests
 {
-    /// <summary>Issue 6: open a picture from a library tile, colour it, resume it, leave it.</summary>
+    /// <summary>Open a picture from a library tile, colour it, resume it, leave it.</summary>
     public class ColouringTests
     {
         const string Tiles = "/Menu/Pages/Library/New/Viewport/Content/Pair(Clone)", Free2 = Tiles + "[1]/Left";
@@ -144,7 +144,7 @@ namespace Tests
         [Fact]
         public void ReopeningAStartedPictureReplaysItsHistory()
         {
-            var data = Path.Combine(Path.GetTempPath(), "t6-" + Guid.NewGuid().ToString("N"));
+            var data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             using (var run = new GameRun())
             {
                 Open(run, Free2);

@@ -159,11 +159,11 @@ namespace Tests
                 run.Do("menu /TestIAP aaa");
                 Assert.Equal(2, run.Printed.Split("RegionInfo there").Length - 1);
 
-                PlayerPrefs.SetInt("t9", 1);
+                PlayerPrefs.SetInt("SomeKey", 1);
                 SceneManager.LoadScene("Splash");
                 Player.Frame();
                 run.Do("menu /SplashCanvas Clear PlayerPrefs");
-                Assert.False(PlayerPrefs.HasKey("t9"));
+                Assert.False(PlayerPrefs.HasKey("SomeKey"));
             }
         }
 

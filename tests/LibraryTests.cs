@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Start-up, the library, content and localization (issue 5), and issue 3's save and sample rules.</summary>
+    /// <summary>Start-up, the library, content and localization, and the save and sample rules.</summary>
     public class LibraryTests
     {
         [Fact]

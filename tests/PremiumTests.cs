@@ -9,7 +9,7 @@ using static Tests.GameRun;
 
 namespace Tests
 {
-    /// <summary>Premium pictures, the subscription window and the store test scene (issue 7).</summary>
+    /// <summary>Premium pictures, the subscription window and the store test scene.</summary>
     public class PremiumTests
     {
         const string Tile = "/Menu/Pages/Library/New/Viewport/Content/Pair(Clone)/Left";

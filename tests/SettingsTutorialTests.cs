@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 8: the More page's settings and the drag-and-drop tutorial.</summary>
+    /// <summary>The More page's settings and the drag-and-drop tutorial.</summary>
     public class SettingsTutorialTests
     {
         const string More = "/Menu/Pages/More/";
@@ -38,7 +38,7 @@ namespace Tests
         [Fact]
         public void TogglesShowTheirSavedStateSendTheirEventsAndAreKeptOverARestart()
         {
-            var data = Path.Combine(Path.GetTempPath(), "t8-" + System.Guid.NewGuid().ToString("N"));
+            var data = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
             using var first = OpenMore(data);
             Assert.True(GameRun.Find(More + "HideCompleted/Switch/Off").activeSelf);
             foreach (var name in new[] { "HideCompleted", "Sound", "Music" }) Click(first, More + name);
