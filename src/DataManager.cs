@@ -215,8 +215,7 @@ public class DataManager : MonoBehaviour
 
 	private async Task<ImagesInfo> GetImagesFromLocal()
 	{
-		var imginfo = await SearchForLocalFile<ImagesInfo>(AppPathsConfig.ImagesFile);
-		return imginfo;
+		return await SearchForLocalFile<ImagesInfo>(AppPathsConfig.ImagesFile);
 	}
 
 	private async Task<byte[]> CheckDownloadedBytes(string fileName)
@@ -349,15 +348,15 @@ public class DataManager : MonoBehaviour
 	/// </summary>
 	public void DeleteImageSVGCash(ImageInfo ii)
 	{
-		var makeFileName = AppPathsConfig.DownloadsPath + ii.Key;
-		File.Delete(makeFileName + NUMBERS_EXT);
-		File.Delete(makeFileName + PREVIEW_EXT);
-		File.Delete(makeFileName + SCREENSHOT_EXT);
-		string p = string.Empty;
+		var basePath = AppPathsConfig.DownloadsPath + ii.Key;
+		File.Delete(basePath + NUMBERS_EXT);
+		File.Delete(basePath + PREVIEW_EXT);
+		File.Delete(basePath + SCREENSHOT_EXT);
+		string extension = string.Empty;
 		#if UNITY_ANDROID || UNITY_EDITOR
-		p = ".android";
+		extension = ".android";
 		#endif
-		File.Delete(makeFileName + p + CONFIG_EXT);
+		File.Delete(basePath + extension + CONFIG_EXT);
 	}
 	private const string CONFIG_EXT = ".asc";
 	private const string PREVIEW_EXT = ".asi";
@@ -479,11 +478,11 @@ public class DataManager : MonoBehaviour
 	/// </summary>
 	public async Task<AssetBundle> GetAssetImage(string imageId, string bundleUrl)
 	{
-		var extenstion = string.Empty;
+		var extension = string.Empty;
 #if UNITY_ANDROID || UNITY_EDITOR
-		extenstion = ".android";
+		extension = ".android";
 #endif
-		var filename = imageId + extenstion + CONFIG_EXT;
+		var filename = imageId + extension + CONFIG_EXT;
 
 		AssetBundle image = await SearchForLocalAssetBundle(filename);
 		if (image == null)
@@ -532,11 +531,11 @@ public class DataManager : MonoBehaviour
 
 	public async Task PreloadAssetImage(string imageId, string remoteName)
 	{
-		var extenstion = string.Empty;
+		var extension = string.Empty;
 #if UNITY_ANDROID || UNITY_EDITOR
-		extenstion = ".android";
+		extension = ".android";
 #endif
-		var fileName = imageId + extenstion + CONFIG_EXT;
+		var fileName = imageId + extension + CONFIG_EXT;
 
 		await PreloadFile(fileName, remoteName);
 	}
@@ -608,31 +607,27 @@ public class DataManager : MonoBehaviour
 
 	private async Task SaveToLocalBytes(string fileName, byte[] data)
 	{
-		var innerFileName = fileName;
-
-		if (m_savingFiles.Contains(innerFileName))
+		if (m_savingFiles.Contains(fileName))
 			await Awaiters.Until(() => !m_savingFiles.Contains(fileName));
 		else
 		{
             var isWriting = true;
-			var innerData = data;
-
-			m_savingFiles.Add(innerFileName);
+			m_savingFiles.Add(fileName);
 			
 			for (var tries = 0; isWriting && tries < 10; tries++)
 			{
                 bool act()
                 {
-					if (File.Exists(innerFileName))
+					if (File.Exists(fileName))
 					{
-						File.Delete(innerFileName);
+						File.Delete(fileName);
 					}
-					File.WriteAllBytes(innerFileName, innerData);
+					File.WriteAllBytes(fileName, data);
 
-					if (!File.Exists(innerFileName)) return false;
+					if (!File.Exists(fileName)) return false;
 
-					var file = new FileInfo(innerFileName);
-					return file.Length == innerData.Length;
+					var file = new FileInfo(fileName);
+					return file.Length == data.Length;
 				}
 
                 var task = Task.Run(act);
@@ -642,7 +637,7 @@ public class DataManager : MonoBehaviour
                 isWriting = task.IsCanceled || task.IsFaulted || !(await task);
 			}
 
-            m_savingFiles.Remove(innerFileName);
+            m_savingFiles.Remove(fileName);
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,13 +54,13 @@ public class GetPremiumWindow : MonoBehaviour
 
 	private async void Start()
 	{
-		MainManager.Instance.ChangeAplicationPauseState += new Action<bool>(OnPauseStateChanged);
+		MainManager.Instance.ChangeAplicationPauseState += OnPauseStateChanged;
 		OnFree(MyIAPManager.Free);
 		PolyAlert.HideAlert();
 		if (DeviceTools.IsAndroid)
 		{
-			restore.gameObject.SetActive(value: false);
-			m_detailsButton.gameObject.SetActive(value: true);
+			restore.gameObject.SetActive(false);
+			m_detailsButton.gameObject.SetActive(true);
 			eula.anchoredPosition = new Vector2(-112f, eula.anchoredPosition.y);
 			// Privacy takes eula's y, so both links stay on one row.
 			privacy.anchoredPosition = new Vector2(94f, eula.anchoredPosition.y);
@@ -82,7 +81,7 @@ public class GetPremiumWindow : MonoBehaviour
 		};
 		EventManager.SendEvent(EventToken.sub_3option_displayed, pars);
 		OnShow();
-		GetComponent<WindowInfo>().OnOpenBack += new Action(OnShow);
+		GetComponent<WindowInfo>().OnOpenBack += OnShow;
 		await Awaiters.NextFrame;
 	}
 
@@ -93,7 +92,7 @@ public class GetPremiumWindow : MonoBehaviour
 		AppData.IsFirstLaunchPremiumWindow = false;
 		UnSubscribeEvents();
 		if (MainManager.Instance != null)
-			MainManager.Instance.ChangeAplicationPauseState -= new Action<bool>(OnPauseStateChanged);
+			MainManager.Instance.ChangeAplicationPauseState -= OnPauseStateChanged;
 	}
 
 	private void OnValueChanged(Vector2 pos)
@@ -101,15 +100,15 @@ public class GetPremiumWindow : MonoBehaviour
 		// The top gradient fades in over the first tenth of scroll travel from the top, and the
 		// bottom one over the last tenth. For example, pos.y 0.95 gives top alpha 0.5, and pos.y
 		// 0.05 gives bottom alpha 0.5.
-		float num = (1f - pos.y) / 0.1f;
-		num = Mathf.Clamp(num, 0f, 1f);
+		float alpha = (1f - pos.y) / 0.1f;
+		alpha = Mathf.Clamp(alpha, 0f, 1f);
 		Color color = topGrad.color;
-		color.a = num;
+		color.a = alpha;
 		topGrad.color = color;
-		num = pos.y / 0.1f;
-		num = Mathf.Clamp(num, 0f, 1f);
+		alpha = pos.y / 0.1f;
+		alpha = Mathf.Clamp(alpha, 0f, 1f);
 		color = botGrad.color;
-		color.a = num;
+		color.a = alpha;
 		botGrad.color = color;
 	}
 
@@ -138,7 +137,7 @@ public class GetPremiumWindow : MonoBehaviour
 			MyIAPManager.BuyType type = MyIAPManager.BuyType.Week;
 			// Tab 0 buys Year, tab 2 buys Month, and any other tab buys Week. Awake selects tab 1,
 			// so Week is the default. Without toggles, Week is bought and no action event is sent.
-			if ((bool)_tabToggles)
+			if (_tabToggles)
 			{
 				if (_tabToggles.Current == 0)
 				{
@@ -158,20 +157,20 @@ public class GetPremiumWindow : MonoBehaviour
 			if (Application.isMobilePlatform)
 			{
 				MyIAPManager.BuySubscription(type);
-				MyIAPManager.OnPurchase += new Action<bool>(Purchaser_OnPurchase);
+				MyIAPManager.OnPurchase += Purchaser_OnPurchase;
 			}
 			else
 			{
 				// Off mobile the handler is attached first, because the two-in-three branch calls
 				// it synchronously and it must find itself subscribed to remove.
-				MyIAPManager.OnPurchase += new Action<bool>(Purchaser_OnPurchase);
+				MyIAPManager.OnPurchase += Purchaser_OnPurchase;
 				if (UnityEngine.Random.Range(0, 3) == 0)
 				{
 					MyIAPManager.BuySubscription(type);
 				}
 				else
 				{
-					Purchaser_OnPurchase(arg1: false);
+					Purchaser_OnPurchase(success: false);
 				}
 			}
 		}
@@ -192,8 +191,8 @@ public class GetPremiumWindow : MonoBehaviour
 
 	private void SubscribeEvents()
 	{
-		MyIAPManager.OnFree += new Action<bool>(OnFree);
-		MyIAPManager.OnSubscribeUpdated += new Action<bool>(SubscribeUpdated);
+		MyIAPManager.OnFree += OnFree;
+		MyIAPManager.OnSubscribeUpdated += SubscribeUpdated;
 	}
 
 	private void SubscribeUpdated(bool subscribed)
@@ -206,19 +205,19 @@ public class GetPremiumWindow : MonoBehaviour
 
 	private void UnSubscribeEvents()
 	{
-		MyIAPManager.OnFree -= new Action<bool>(OnFree);
-		MyIAPManager.OnSubscribeUpdated -= new Action<bool>(SubscribeUpdated);
+		MyIAPManager.OnFree -= OnFree;
+		MyIAPManager.OnSubscribeUpdated -= SubscribeUpdated;
 	}
 
-	private void Purchaser_OnPurchase(bool arg1)
+	private void Purchaser_OnPurchase(bool success)
 	{
 		// One-shot handler that removes itself, so each BuyTrial press is answered once.
-		MyIAPManager.OnPurchase -= new Action<bool>(Purchaser_OnPurchase);
+		MyIAPManager.OnPurchase -= Purchaser_OnPurchase;
 		if (AppData.IsFirstLaunchPremiumWindow || MyIAPManager.Subscibed)
 		{
 			WindowsManager.Instance.Close(this);
 		}
-		if (!arg1)
+		if (!success)
 		{
 			PolyAlert.ShowAlert(LocalizeKeys.purchase_unsuccessfull);
 		}
@@ -245,16 +244,16 @@ public class GetPremiumWindow : MonoBehaviour
 
 	private void SendActionEvent(string action)
 	{
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		dictionary["action"] = action;
+		Dictionary<string, string> parameters = new Dictionary<string, string>();
+		parameters["action"] = action;
 		// The first-launch event gets only the action. Placement is added afterwards to the same
 		// dictionary, so only sub_3option_action carries it.
 		if (AppData.IsFirstLaunchPremiumWindow)
 		{
-			EventManager.SendEvent(EventToken.sub_launch_3option_action, dictionary);
+			EventManager.SendEvent(EventToken.sub_launch_3option_action, parameters);
 		}
-		dictionary["placement"] = MyIAPManager.Placement;
-		EventManager.SendEvent(EventToken.sub_3option_action, dictionary);
+		parameters["placement"] = MyIAPManager.Placement;
+		EventManager.SendEvent(EventToken.sub_3option_action, parameters);
 	}
 
 	public void Close()

@@ -225,8 +225,8 @@ public class LayerImageItem : MonoBehaviour
 
         if (mesh != null)
         {
-            MeshFilter meshRenderer = _numberRenderer.GetComponent<MeshFilter>();
-            meshRenderer.sharedMesh = mesh;
+            MeshFilter meshFilter = _numberRenderer.GetComponent<MeshFilter>();
+            meshFilter.sharedMesh = mesh;
         }
         _numberRenderer.enabled = true;
     }
@@ -243,8 +243,7 @@ public class LayerImageItem : MonoBehaviour
 
         for (int i = 0; i < colors.Length; i++)
         {
-            Color color = WHITE_COLOR;
-            colors[i] = color;
+            colors[i] = WHITE_COLOR;
             colors[i].a = 0.0f;
         }
         
@@ -266,8 +265,7 @@ public class LayerImageItem : MonoBehaviour
 
         for (int i = 0; i < colors.Length; i++)
         {
-            Color color = m_wrongSymbol.Color;
-            colors[i] = color;
+            colors[i] = m_wrongSymbol.Color;
             colors[i].a = 0.0f;
         }
         

@@ -37,7 +37,7 @@ public class ModelsScroll : MonoBehaviour
 
 	[SerializeField] private Types m_type = Types.New;
 	
-	private bool m_lastShow;
+	private bool m_lastHideCompleted;
 	
 	#endregion
 	
@@ -47,7 +47,7 @@ public class ModelsScroll : MonoBehaviour
 	{
 		// Remembers HideCompleted so OnEnable rebuilds only if it changed while the list was
 		// hidden.
-		m_lastShow = AppData.HideCompleted;
+		m_lastHideCompleted = AppData.HideCompleted;
 
 		m_firstModelUi.gameObject.SetActive(false);
 		m_pairManager.InitManager(m_top, m_bottom, m_type);
@@ -101,9 +101,9 @@ public class ModelsScroll : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if (m_lastShow == AppData.HideCompleted)
+		if (m_lastHideCompleted == AppData.HideCompleted)
 			return;
-		m_lastShow = AppData.HideCompleted;
+		m_lastHideCompleted = AppData.HideCompleted;
 
 		// Not awaited; the rebuild finishes in the background.
 		UpdateList();
@@ -111,10 +111,7 @@ public class ModelsScroll : MonoBehaviour
 
 	public async Task UpdateList()
 	{
-		ImagesInfo infos;
-		infos = m_type == Types.Popular
-			? await DataManager.Instance.SampleInfosAsync(m_type)
-			: await DataManager.Instance.SampleInfosAsync(m_type);
+		ImagesInfo infos = await DataManager.Instance.SampleInfosAsync(m_type);
 
 		var images = new List<ImageInfo>();
 		switch (m_type)
@@ -149,7 +146,7 @@ public class ModelsScroll : MonoBehaviour
 				}
 				foreach (var image in infos.images)
 				{
-					var needHas = image.Key.Contains("tutorial");
+					var isTutorial = image.Key.Contains("tutorial");
 					var saveOfImageId = MainManager.Instance.SavedWorksList.SaveOfImageId(image.Key);
 
 					if (saveOfImageId != null && saveOfImageId.Completed)
@@ -158,7 +155,7 @@ public class ModelsScroll : MonoBehaviour
 						if (popId >= 0)
 							popList.RemoveAt(popId);
 					}
-					else if (needHas)
+					else if (isTutorial)
 						popListHard.Add(image.Key);
 				}
 				foreach (var image in infos.images)

@@ -96,7 +96,7 @@ public class MoreSettingsManager : MonoBehaviour {
     public void Help_EULA()
     {
         EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "terms" } });
-        Application.OpenURL("https://studio.example/terms");
+        Application.OpenURL(AppPathsConfig.TermsUrl);
     }
 
     public void ClearCash()
@@ -111,7 +111,7 @@ public class MoreSettingsManager : MonoBehaviour {
     public void Help_PrivacyPolicy()
     {
         EventManager.SendEvent(EventToken.moreTab_action, new Dictionary<string, string> { { "action", "privacy" } });
-        Application.OpenURL("https://studio.example/privacy");
+        Application.OpenURL(AppPathsConfig.PrivacyUrl);
     }
 
     async void ShowClearCash()

@@ -26,7 +26,7 @@ public class PicturePhotographer : MonoBehaviour
         var size = GetSize(PHOTO_SIZE, PHOTO_SIZE);
         // Crop offset: 1389 * 0.13333334 ≈ 185.2 on each axis, so the 1024 read spans about 185 to
         // 1209.
-        var viewportSize = new float[] { size[0] * ZONE_COEF, size[1] * ZONE_COEF };
+        var cropOffset = new float[] { size[0] * ZONE_COEF, size[1] * ZONE_COEF };
         
         var texture = new RenderTexture(size[0], size[0], 24);
         texture.antiAliasing = 8;
@@ -57,7 +57,7 @@ public class PicturePhotographer : MonoBehaviour
         // ReadPixels copies from the active render texture, so this must come before it.
         RenderTexture.active = texture;
         var pricture = new Texture2D(PHOTO_SIZE, PHOTO_SIZE, TextureFormat.RGB24, false);
-        pricture.ReadPixels(new Rect(viewportSize[0], viewportSize[1], PHOTO_SIZE, PHOTO_SIZE), 0, 0);
+        pricture.ReadPixels(new Rect(cropOffset[0], cropOffset[1], PHOTO_SIZE, PHOTO_SIZE), 0, 0);
 
         if (!isUseMainCamera)
         {
@@ -76,8 +76,7 @@ public class PicturePhotographer : MonoBehaviour
     
     private static int[] GetSize(int width, int height)
     {
-        var size = new[] { (int)(width/SIZE_KOEF), (int)(height/SIZE_KOEF) };
-        return size;
+        return new[] { (int)(width/SIZE_KOEF), (int)(height/SIZE_KOEF) };
     }
 
     private void Awake()

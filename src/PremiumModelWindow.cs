@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,7 +25,7 @@ public class PremiumModelWindow : MonoBehaviour
 
     private WorkData _workData;
 
-    private string get_placement => "get_premium_model";
+    private string RewardedPlacement => "get_premium_model";
 
     private void OnShow()
     {
@@ -35,27 +34,25 @@ public class PremiumModelWindow : MonoBehaviour
 
     public async void Init(WorkData workData, ModelUI model)
     {
-        WorkData workData2 = workData;
         // A Unity object destroyed before Init compares false, so a closed window does nothing.
         if (!this)
         {
             return;
         }
-        _workData = workData2;
-        Texture2D texture = await workData2.LoadTextureAsync();
+        _workData = workData;
+        Texture2D texture = await workData.LoadTextureAsync();
         // The window may be closed while the texture loads.
         if (!this)
         {
             return;
         }
         _workData.ImageInfo.SetRawImageUV(preview);
-        ModelUI model2 = model;
         preview.texture = texture;
-        this.model = model2;
+        this.model = model;
         SetAnimActive(active: false);
-        MyIAPManager.OnSubscribeUpdated += new Action<bool>(PurchaserOnSubscribeUpdated);
+        MyIAPManager.OnSubscribeUpdated += PurchaserOnSubscribeUpdated;
         OnShow();
-        GetComponent<WindowInfo>().OnOpenBack += new Action(OnShow);
+        GetComponent<WindowInfo>().OnOpenBack += OnShow;
     }
 
     public void GetPremium()
@@ -68,7 +65,7 @@ public class PremiumModelWindow : MonoBehaviour
 
     private void OnDestroy()
     {
-        MyIAPManager.OnSubscribeUpdated -= new Action<bool>(PurchaserOnSubscribeUpdated);
+        MyIAPManager.OnSubscribeUpdated -= PurchaserOnSubscribeUpdated;
         // _workData stays null if the window is destroyed before Init assigns it.
         if (_workData != null)
         {
@@ -90,9 +87,9 @@ public class PremiumModelWindow : MonoBehaviour
         {
             if (Application.isMobilePlatform)
             {
-                if (MainManager.Instance.AdsProvider.IsRewardedReady(get_placement))
+                if (MainManager.Instance.AdsProvider.IsRewardedReady(RewardedPlacement))
                 {
-                    MainManager.Instance.AdsProvider.ShowRewardedVideo(get_placement, OnWatch);
+                    MainManager.Instance.AdsProvider.ShowRewardedVideo(RewardedPlacement, OnWatch);
                 }
                 else
                 {
@@ -169,7 +166,7 @@ public class PremiumModelWindow : MonoBehaviour
             {
                 break;
             }
-            if (MainManager.Instance.AdsProvider.IsRewardedReady(get_placement))
+            if (MainManager.Instance.AdsProvider.IsRewardedReady(RewardedPlacement))
             {
                 time = 0;
                 break;
@@ -181,9 +178,9 @@ public class PremiumModelWindow : MonoBehaviour
         {
             if (time <= 0)
             {
-                if (MainManager.Instance.AdsProvider.IsRewardedReady(get_placement))
+                if (MainManager.Instance.AdsProvider.IsRewardedReady(RewardedPlacement))
                 {
-                    MainManager.Instance.AdsProvider.ShowRewardedVideo(get_placement, OnWatch);
+                    MainManager.Instance.AdsProvider.ShowRewardedVideo(RewardedPlacement, OnWatch);
                     return;
                 }
                 PolyAlert.ShowAlert(InternetConnection.IsAvailable ? LocalizeKeys.video_unavail : LocalizeKeys.ads_video_not_loaded);
@@ -204,25 +201,25 @@ public class PremiumModelWindow : MonoBehaviour
         }
         // The fill moves 3 units per second, about a third of a second per sweep. At 0 or 1 it is
         // clamped exactly and fillOrigin flips, so it grows then shrinks from the other side.
-        float num = Time.deltaTime * 3f;
+        float step = Time.deltaTime * 3f;
         float fillAmount = animationImage.fillAmount;
         if (animationImage.fillOrigin == 0)
         {
-            if (fillAmount + num > 1f)
+            if (fillAmount + step > 1f)
             {
                 animationImage.fillOrigin = 1;
-                num = 1f - fillAmount;
+                step = 1f - fillAmount;
             }
-            animationImage.fillAmount = fillAmount + num;
+            animationImage.fillAmount = fillAmount + step;
         }
         else
         {
-            if (fillAmount - num < 0f)
+            if (fillAmount - step < 0f)
             {
                 animationImage.fillOrigin = 0;
-                num = fillAmount;
+                step = fillAmount;
             }
-            animationImage.fillAmount = fillAmount - num;
+            animationImage.fillAmount = fillAmount - step;
         }
     }
 }

@@ -15,14 +15,12 @@ public class ServerConnector : MonoBehaviour
     public async Task<DateTime?> GetLastModifiedImageList()
     {
         string imageListFile = "images";
-        DateTime? lastModified = await ChooseHostAndGetLastModified(imageListFile, 0);
-        return lastModified;
+        return await ChooseHostAndGetLastModified(imageListFile, 0);
     }
 
     public async Task<Dictionary<string, object>> GetVersions()
     {
-        Dictionary<string, object> ret = await ChooseHostAndRequestForJson(AppPathsConfig.VersionsServer, 4.0f) as Dictionary<string, object>;
-        return ret;
+        return await ChooseHostAndRequestForJson(AppPathsConfig.VersionsServer, 4.0f) as Dictionary<string, object>;
     }
 
     public async Task<ImagesInfo> GetImagesList()
@@ -125,13 +123,13 @@ public class ServerConnector : MonoBehaviour
 
     private static string JsonText(WWW www)
     {
-        string text2 = www.text;
+        string text = www.text;
         // One leading character before the JSON is dropped before parsing.
-        if (text2.Length > 0 && text2[0] != '{' && text2[0] != '[')
+        if (text.Length > 0 && text[0] != '{' && text[0] != '[')
         {
-            text2 = text2.Remove(0, 1);
+            text = text.Remove(0, 1);
         }
-        return text2;
+        return text;
     }
 
     private async Task<List<string>> GetServerList(bool mainHost)

@@ -25,7 +25,7 @@ public class SubscriptionContentInfo : MonoBehaviour
 	private void Start()
 	{
 		// Hidden until product metadata exists, so no card shows without a price.
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 		_pm = MyIAPManager.GetProductMetadata(type);
 		UpdateView();
 	}
@@ -43,9 +43,9 @@ public class SubscriptionContentInfo : MonoBehaviour
 		await Awaiters.NextFrame;
 		// Unity's == reports a destroyed object as null, which guards against destruction during
 		// the awaits.
-		if (!(this == null))
+		if (this != null)
 		{
-			base.gameObject.SetActive(value: true);
+			gameObject.SetActive(true);
 			switch (type)
 			{
 			case MyIAPManager.BuyType.Week:
@@ -59,7 +59,7 @@ public class SubscriptionContentInfo : MonoBehaviour
 					_text1.text = text;
 					_text1.resizeTextMaxSize = 86;
 					_text1.rectTransform.anchoredPosition = new Vector2(0f, 47f);
-					_text2.gameObject.SetActive(value: false);
+					_text2.gameObject.SetActive(false);
 				}
 				else
 				{

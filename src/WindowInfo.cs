@@ -29,7 +29,7 @@ public class WindowInfo : MonoBehaviour
 		// handler.
 		if (DefaultEscape)
 		{
-			OnEscape += new System.Action(Close);
+			OnEscape += Close;
 		}
 		// None means this window inherits the status bar style current at Start.
 		if (barStyle == StatusBarWrapper.Style.None)
@@ -40,7 +40,7 @@ public class WindowInfo : MonoBehaviour
 
 	public void InitBackImage(Sprite image)
 	{
-		if ((bool)backImage)
+		if (backImage)
 		{
 			backImage.sprite = image;
 			backImage.SetNativeSize();
@@ -50,7 +50,7 @@ public class WindowInfo : MonoBehaviour
 	public void CloseNative()
 	{
 		// Destroys directly, without WindowsManager.Instance.Close.
-		Object.Destroy(base.gameObject);
+		Object.Destroy(gameObject);
 		Resources.UnloadUnusedAssets();
 	}
 

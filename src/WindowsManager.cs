@@ -66,20 +66,20 @@ public class WindowsManager : MonoBehaviour {
 			return;
 		if (!Windows.Contains(window))
 			return;
-		Stack<WindowInfo> array = new Stack<WindowInfo>();
+		Stack<WindowInfo> above = new Stack<WindowInfo>();
 		// Windows above the target are moved to a temporary stack and pushed back afterwards, so
 		// the target can leave from mid-stack and the rest keep their order.
 		while (Windows.Peek() != window)
 		{
-			array.Push(Windows.Pop());
+			above.Push(Windows.Pop());
 		}
 
 		window.OnExit.SafeInvoke();
 		window.CloseNative();
 		Windows.Pop();
-		while (array.Count > 0)
+		while (above.Count > 0)
 		{
-			Windows.Push(array.Pop());
+			Windows.Push(above.Pop());
 		}
 		if (Windows.Count > 0)
 		{
@@ -104,8 +104,7 @@ public class WindowsManager : MonoBehaviour {
 	public WindowInfo OpenPremiumWindow()
 	{
 		string resource = DeviceTools.IsIos ? "Get Premium" : "Get Premium_gp";
-		WindowInfo window = OpenWindow(resource);
-		return window;
+		return OpenWindow(resource);
 	}
 
 	public WindowInfo OpenWindow(string resourceNameWindow)
@@ -177,8 +176,7 @@ public class WindowsManager : MonoBehaviour {
 
 	private WindowInfo InstantiateWindow(WindowInfo window)
 	{
-		window = Instantiate(window, m_container);
-		return window;
+		return Instantiate(window, m_container);
 	}
 
 	private void SetBannerActive(bool active)

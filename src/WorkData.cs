@@ -125,8 +125,7 @@ public class WorkData
         if (m_refCount < 0)
             m_refCount = 0;
         if (m_refCount == 0)
-            if (m_refCount == 0)
-                UnloadPreview();
+            UnloadPreview();
     }
 
     public async Task<AssetImage> TryLoad()
@@ -254,14 +253,12 @@ public class WorkData
             var loadAssetRequest = m_assetBundleMain.LoadAssetAsync<GameObject>(m_assetBundleMain.GetAllAssetNames()[0]);
             await loadAssetRequest;
             var prefabObj = loadAssetRequest.asset as GameObject;
-            var prefabSceneObject = prefabObj;
 
-            m_assetImagePrefab = prefabSceneObject.GetComponent<AssetImage>();
+            m_assetImagePrefab = prefabObj.GetComponent<AssetImage>();
 
             if (m_assetImagePrefab != null)
             {
-                var assetImage = m_assetImagePrefab;
-                assetImage.NumberModelPtr = await ImageInfo.GetNumbersModel();
+                m_assetImagePrefab.NumberModelPtr = await ImageInfo.GetNumbersModel();
             }
         }
         catch (Exception e)
