@@ -149,15 +149,15 @@ public class GameManager : MonoBehaviour
 	}
 
 	private float GetDeltaOrto() {
-		var deltaTop = m_zoomCamera.BoxBounds.m_leftTop.transform.position.x - CurrentWorkData.AssetImageInstance.TopLeftCorner.x;
-		var deltaLeft = m_zoomCamera.BoxBounds.m_leftTop.transform.position.y - (CurrentWorkData.AssetImageInstance.TopLeftCorner.y + CurrentWorkData.AssetImageInstance.transform.position.y);
-		var deltaBottom = CurrentWorkData.AssetImageInstance.BottomRightCorner.x - m_zoomCamera.BoxBounds.m_rightBottom.transform.position.x;
-		var deltaRight = CurrentWorkData.AssetImageInstance.BottomRightCorner.y  + CurrentWorkData.AssetImageInstance.transform.position.y - m_zoomCamera.BoxBounds.m_rightBottom.transform.position.y;
-		var deltaMin = Mathf.Min(Mathf.Abs(deltaTop), Mathf.Abs(deltaBottom));
-		var deltaHeight = Mathf.Min(Mathf.Abs(deltaLeft), Mathf.Abs(deltaRight));
+		var deltaLeft = m_zoomCamera.BoxBounds.m_leftTop.transform.position.x - CurrentWorkData.AssetImageInstance.TopLeftCorner.x;
+		var deltaTop = m_zoomCamera.BoxBounds.m_leftTop.transform.position.y - (CurrentWorkData.AssetImageInstance.TopLeftCorner.y + CurrentWorkData.AssetImageInstance.transform.position.y);
+		var deltaRight = CurrentWorkData.AssetImageInstance.BottomRightCorner.x - m_zoomCamera.BoxBounds.m_rightBottom.transform.position.x;
+		var deltaBottom = CurrentWorkData.AssetImageInstance.BottomRightCorner.y  + CurrentWorkData.AssetImageInstance.transform.position.y - m_zoomCamera.BoxBounds.m_rightBottom.transform.position.y;
+		var deltaWidth = Mathf.Min(Mathf.Abs(deltaLeft), Mathf.Abs(deltaRight));
+		var deltaHeight = Mathf.Min(Mathf.Abs(deltaTop), Mathf.Abs(deltaBottom));
 		// Returns the smaller of the vertical and horizontal gaps. The horizontal gap is scaled by
 		// aspect: 1080x1920 turns a gap of 2 into 1.125.
-		return deltaHeight < deltaMin ? deltaHeight : deltaMin * (Screen.width / (float) Screen.height);
+		return deltaHeight < deltaWidth ? deltaHeight : deltaWidth * (Screen.width / (float) Screen.height);
 	}
 
 	private void ZoomCameraOnOnSizeCamera(float zoom) {
@@ -432,19 +432,19 @@ public class GameManager : MonoBehaviour
 	private async Task MoveBottom() {
 		// Leaving the layout lets the bar move without its layout group placing it back.
 		m_bottomUI.ignoreLayout = true;
-		RectTransform m_bottomRect = (RectTransform) m_bottomUI.transform;
-		var startMovePosition = m_bottomRect.anchoredPosition;
+		RectTransform bottomRect = (RectTransform) m_bottomUI.transform;
+		var startMovePosition = bottomRect.anchoredPosition;
 		// The target sits below the whole content by the bar's own height plus 200.
-		Vector2 targetMovePosition = new Vector2(startMovePosition.x, -m_allContent.rect.height - m_bottomRect.sizeDelta.y - 200);
+		Vector2 targetMovePosition = new Vector2(startMovePosition.x, -m_allContent.rect.height - bottomRect.sizeDelta.y - 200);
 		var endTime = Time.timeSinceLevelLoad + UI_MOVING_TIME;
 		while(endTime > Time.timeSinceLevelLoad) {
 			var progress = 1f - (endTime - Time.timeSinceLevelLoad) / UI_MOVING_TIME;
-			m_bottomRect.anchoredPosition = Vector2.Lerp(startMovePosition, targetMovePosition, progress);
+			bottomRect.anchoredPosition = Vector2.Lerp(startMovePosition, targetMovePosition, progress);
 			await Awaiters.NextFrame;
 			if(!isActiveAndEnabled) return;
 		}
 		// The loop exits before progress reaches 1, so the final position is set here.
-		m_bottomRect.anchoredPosition = targetMovePosition;
+		bottomRect.anchoredPosition = targetMovePosition;
 	}
 
 }

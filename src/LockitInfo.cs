@@ -19,26 +19,25 @@ public class LockitInfo
         // Expects {"localization": {locale: {key: text}}}. A missing "localization" entry or a
         // locale value that is not an object throws. Non-string texts are stored as null and later
         // treated as missing.
-        var o = Json.Deserialize(json);
-        Dictionary<string, object> obj = (Dictionary<string, object>)o;
-        var localObj = (Dictionary<string, object>)obj["localization"];
+        var root = (Dictionary<string, object>)Json.Deserialize(json);
+        var localObj = (Dictionary<string, object>)root["localization"];
 
         m_dict = new Dictionary<string, Dictionary<string, string>>();
-        foreach (var compains in localObj)
+        foreach (var localeEntry in localObj)
         {
-            if (m_dict.ContainsKey(compains.Key))
+            if (m_dict.ContainsKey(localeEntry.Key))
             {
                 continue;
             }
 
-            var newLocalObj = compains.Value as Dictionary<string, object>;
-            Dictionary<string, string> copyedLink =
+            var newLocalObj = localeEntry.Value as Dictionary<string, object>;
+            Dictionary<string, string> texts =
                 new Dictionary<string, string>();
             foreach (var deepKey in newLocalObj)
             {
-                copyedLink.Add(deepKey.Key, deepKey.Value as string);
+                texts.Add(deepKey.Key, deepKey.Value as string);
             }
-            m_dict.Add(compains.Key, copyedLink);
+            m_dict.Add(localeEntry.Key, texts);
         }
     }
 
@@ -100,14 +99,14 @@ public class LockitInfo
         // Underscore forms such as "pt_BR" are matched as "pt-BR".
         local = local.Replace("_", "-");
         
-        string[] https = local.Split('-');
+        string[] parts = local.Split('-');
         
         // Tries the full code, then drops one trailing part per pass, down to zero parts. For
         // example, "zh-Hans-CN" tries "zh-Hans-CN", then "zh-Hans", then "zh", and finally an
         // empty name.
-        for (int i = https.Length; i >= 0; i-- )
+        for (int i = parts.Length; i >= 0; i-- )
         {
-            var newLocal = string.Join("-", https, 0, i);
+            var newLocal = string.Join("-", parts, 0, i);
             if (null != newLocal && m_dict.ContainsKey(newLocal) && m_dict[newLocal].ContainsKey(forKey) && !string.IsNullOrEmpty(m_dict[newLocal][forKey]))
             {
                 return newLocal;

@@ -125,7 +125,7 @@ public class MainManager : MonoBehaviour
                 }
                 WindowsManager.Instance.SetActiveRewardBg(false);
             };
-            MyIAPManager.OnSubscribeUpdated += HnSubscribeUpdated;
+            MyIAPManager.OnSubscribeUpdated += OnSubscribeUpdated;
         }
         catch (Exception e)
         {
@@ -275,10 +275,10 @@ public class MainManager : MonoBehaviour
         ChangeAplicationPauseState?.Invoke(state);
     }
 
-    private void HnSubscribeUpdated(bool subcribed)
+    private void OnSubscribeUpdated(bool subscribed)
     {
         // Losing a subscription does not bring the banner back.
-        if (!subcribed) return;
+        if (!subscribed) return;
         m_module.HideBanner();
     }
 }

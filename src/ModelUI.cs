@@ -19,7 +19,7 @@ public class ModelUI : MonoBehaviour {
     [SerializeField] GameObject _completed;
 
 	bool m_wait;
-    WorkData m_workFixer;
+    WorkData m_requestedWork;
     ModelsScroll.Types m_modelsScrollType;
 
     public int ImpressionsCount {
@@ -36,13 +36,13 @@ public class ModelUI : MonoBehaviour {
 	private WorkData Work { get; set; }
 
     private void Start() {
-        MyIAPManager.OnSubscribeUpdated += Purchaser_OnPurchase;
+        MyIAPManager.OnSubscribeUpdated += OnSubscribeUpdated;
     }
     private void OnDestroy() {
-        MyIAPManager.OnSubscribeUpdated -= Purchaser_OnPurchase;
+        MyIAPManager.OnSubscribeUpdated -= OnSubscribeUpdated;
         Work?.UnloadTexture();
     }
-    private void Purchaser_OnPurchase(bool arg1) {
+    private void OnSubscribeUpdated(bool subscribed) {
         // Unity's null check skips tiles that are already destroyed.
         if( this ) {
             if( Work != null ) {
@@ -191,19 +191,19 @@ public class ModelUI : MonoBehaviour {
         }
         // Records the latest request. After each await, a superseded call returns and unloads the
         // texture it loaded.
-        m_workFixer = workData;
+        m_requestedWork = workData;
         StartWait();
         _completed.SetActive(false);
         _premium.SetActive(false);
         await Awaiters.NextFrame;
-        if( !this || (m_workFixer != workData) ) {
+        if( !this || (m_requestedWork != workData) ) {
             return;
         }
         // Frees the previous work's texture before switching.
         Work?.UnloadTexture();
         Work = workData;
         var tex = await workData.LoadTextureAsync();
-        if( !this || (m_workFixer != workData) ) {
+        if( !this || (m_requestedWork != workData) ) {
             workData.UnloadTexture();
             return;
         }
@@ -211,11 +211,11 @@ public class ModelUI : MonoBehaviour {
         while( tex == null ) {
             await Task.Delay( 1000 );
             workData.UnloadTexture();
-            if( !this || (m_workFixer != workData) ) {
+            if( !this || (m_requestedWork != workData) ) {
                 return;
             }
             tex = await workData.LoadTextureAsync();
-            if( !this || (m_workFixer != workData) ) {
+            if( !this || (m_requestedWork != workData) ) {
                 workData.UnloadTexture();
                 return;
             }
@@ -227,7 +227,7 @@ public class ModelUI : MonoBehaviour {
         rawImage.texture = tex;
 		Init();
         await Awaiters.NextFrame;
-        if( !this || (m_workFixer != workData) ) {
+        if( !this || (m_requestedWork != workData) ) {
             return;
         }
 

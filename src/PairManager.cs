@@ -189,8 +189,8 @@ public class PairManager : MonoBehaviour
         // top means the first row's top has dropped below the top marker, leaving a gap above.
         // bottom means the last row's bottom is above the bottom marker.
         bool top = _pairs[startPairIndex].top.position.y < this.top.position.y + waitScrollTime;
-        var i1 = DecPair(startPairIndex);
-        bool bottom = _pairs[i1].bottom.position.y > this.bottom.position.y - waitScrollTime;
+        var lastPairIndex = DecPair(startPairIndex);
+        bool bottom = _pairs[lastPairIndex].bottom.position.y > this.bottom.position.y - waitScrollTime;
         
         while (top)
         {
@@ -205,8 +205,8 @@ public class PairManager : MonoBehaviour
             // startIndex stops at 6.
             if (startIndex + dinamicImageCount > _images.Count - 1) break;
             Increment();
-            i1 = DecPair(startPairIndex);
-            bottom = _pairs[i1].bottom.position.y > this.bottom.position.y;
+            lastPairIndex = DecPair(startPairIndex);
+            bottom = _pairs[lastPairIndex].bottom.position.y > this.bottom.position.y;
         }
     }
 
@@ -230,8 +230,8 @@ public class PairManager : MonoBehaviour
     {
         startIndex += 2;
 
-        int value = startIndex + dinamicImageCount - 2;
-        SetPair(startPairIndex, value);
+        int workIndex = startIndex + dinamicImageCount - 2;
+        SetPair(startPairIndex, workIndex);
         _pairs[startPairIndex].viewTime = 0f;
 
         startPairIndex = IncPair(startPairIndex);

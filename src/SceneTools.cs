@@ -162,11 +162,11 @@ public class SceneTools : MonoBehaviour
 			WindowsManager.Instance.CloseAll();
 	}
 
-	void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+	void SceneManager_sceneLoaded(Scene scene, LoadSceneMode loadMode)
 	{
 		if(SceneLoaded != null)
 		{
-			SceneLoaded(arg0, arg1);
+			SceneLoaded(scene, loadMode);
 		}
 	}
 

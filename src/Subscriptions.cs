@@ -11,7 +11,7 @@ public class Subscriptions : MonoBehaviour
 
     private void Start()
     {
-        Aaa();
+        LogRegionAndCultures();
     }
 
     /// <summary>
@@ -19,7 +19,7 @@ public class Subscriptions : MonoBehaviour
     /// once at start.
     /// </summary>
     [ContextMenu("aaa")]
-    void Aaa()
+    void LogRegionAndCultures()
     {
         DDebug.Log("RegionInfo there");
         // The AU region is used only when CurrentRegion is null, so the fields below always have a

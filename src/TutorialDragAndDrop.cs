@@ -95,8 +95,8 @@ public class TutorialDragAndDrop : MonoBehaviour, IBeginDragHandler, IDragHandle
             }
 			else
 			{
-                bool mondify = Input.touches.Any((touch) => { return touch.fingerId == movingNowID; });
-				if (!mondify)
+                bool fingerStillDown = Input.touches.Any((touch) => { return touch.fingerId == movingNowID; });
+				if (!fingerStillDown)
 				{
 					OnEndDrag(null);
 				}

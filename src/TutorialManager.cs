@@ -511,9 +511,9 @@ public class TutorialManager : MonoBehaviour
         block.SetActive(true);
         // Lets the dialog finish hiding before the menu scene loads.
         await new WaitForSeconds(fullscreenDialogAnim.GetClip("Dialog hide").length);
-        // The callback nj clears this object's children once the menu is loaded. The root, camera
+        // The callback DestroyChildren clears this object's children once the menu is loaded. The root, camera
         // and dialog canvas stay alive.
-        await SceneTools.LoadSceneAsync(BuildScene.Menu, true, action: nj);
+        await SceneTools.LoadSceneAsync(BuildScene.Menu, true, action: DestroyChildren);
         block.SetActive(true);
         SendEvent(EventToken.tutorial_libraryScreen_displayed);
         fullscreenDialogText.SetText(LocalizeKeys.tutorial_text6);
@@ -523,7 +523,7 @@ public class TutorialManager : MonoBehaviour
         block.SetActive(false);
     }
 
-    void nj()
+    void DestroyChildren()
     {
         foreach (Transform child in transform)
         {
