@@ -511,7 +511,7 @@ public class TutorialManager : MonoBehaviour
         block.SetActive(true);
         // Lets the dialog finish hiding before the menu scene loads.
         await new WaitForSeconds(fullscreenDialogAnim.GetClip("Dialog hide").length);
-        // The callback DestroyChildren clears this object's children once the menu is loaded. The root, camera
+        // DestroyChildren clears this object's children once the menu is loaded. The root, camera
         // and dialog canvas stay alive.
         await SceneTools.LoadSceneAsync(BuildScene.Menu, true, action: DestroyChildren);
         block.SetActive(true);
